@@ -1,0 +1,296 @@
+namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Communication
+{
+	using System;
+	using System.Collections.Generic;
+	using System.Diagnostics;
+	using System.IO;
+	using System.IO.Compression;
+	using System.Linq;
+	using System.Net.Http;
+	using System.Net.Http.Headers;
+	using System.Text;
+	using System.Text.RegularExpressions;
+	using System.Threading.Tasks;
+	using IXVEVO.PdsmqOldManaged.Common;
+	using IXVEVO.PdsmqOldManaged.Core.Logging;
+	using IXVEVO.PdsmqOldManaged.Core.RestApi.Exceptions;
+	using IXVEVO.PdsmqOldManaged.Core.RestApi.TransientFaultHandling;
+
+	internal sealed class HttpClient : IHttpClient
+	{
+		private const RegexOptions RegexOpts = RegexOptions.Compiled;
+		private static readonly LogHelper Log = new LogHelper(typeof(HttpClient).FullName);
+		/// <summary>
+		/// Matches a body that is only {"msg":"(pdsmq:N) text"}, with N at most 9 digits so it fits
+		/// in an int and the description capped at 4096 characters.
+		/// </summary>
+		private static readonly Regex ServerErrorJsonRegex = new Regex("\\A\\s*\\{\\s*\"msg\"\\s*\\:\\s*\"\\(pdsmq\\:(?<errorNum>\\d{1,9})\\)\\s*(?<description>.{0,4096})\"\\s*\\}\\s*\\z", RegexOpts);
+
+		internal HttpClient(
+			Uri baseUrl,
+			string authToken,
+			string userAgent,
+			HttpRetryPolicy retryPolicy = null)
+		{
+			// The token is masked in the debug log; only whether it is null shows.
+			using (Log.DebugMethod(String.Format("baseUrl={0}, authToken={1}, userAgent={2}, retryPolicy={3}", baseUrl, authToken == null ? null : "***", userAgent, retryPolicy)))
+			{
+				ThrowIf.ParamInvalid(baseUrl, "baseUrl");
+				ThrowIf.ParamNull(authToken, "authToken");
+				ThrowIf.ParamNull(userAgent, "userAgent");
+				AuthToken = authToken;
+				BaseUrl = baseUrl;
+				// A null policy falls back to the default progressive policy, so RetryPolicy is
+				// never null.
+				RetryPolicy = retryPolicy ?? HttpRetryPolicy.DefaultProgressive;
+				UserAgent = userAgent;
+			}
+		}
+
+		public string AuthToken { get; }
+		public Uri BaseUrl { get; }
+		public HttpRetryPolicy RetryPolicy { get; }
+		public string UserAgent { get; }
+
+		#region IHttpClient Members
+
+		public Task<IHttpResponse> DeleteAsync(Uri endpoint, IDictionary<string, string> headers, System.Threading.CancellationToken cancellationToken)
+		{
+			using (Log.DebugMethod(String.Format("endpoint={0}, headers={1}", endpoint, headers)))
+			{
+				return RequestAsync("DELETE", endpoint, headers, null, cancellationToken);
+			}
+		}
+
+		public Task<IHttpResponse> GetAsync(Uri endpoint, IDictionary<string, string> headers, System.Threading.CancellationToken cancellationToken)
+		{
+			using (Log.DebugMethod(String.Format("endpoint={0}, headers={1}", endpoint, headers)))
+			{
+				return RequestAsync("GET", endpoint, headers, null, cancellationToken);
+			}
+		}
+
+		public Task<IHttpResponse> PostAsync(Uri endpoint, string body, IDictionary<string, string> headers, System.Threading.CancellationToken cancellationToken)
+		{
+			using (Log.DebugMethod(String.Format("endpoint={0}, body={1}, headers={2}", endpoint, body, headers == null ? "(null)" : String.Format("[Count={0}]", headers.Count))))
+			{
+				return RequestAsync("POST", endpoint, headers, body, cancellationToken);
+			}
+		}
+
+		public Task<IHttpResponse> PutAsync(Uri endpoint, string body, IDictionary<string, string> headers, System.Threading.CancellationToken cancellationToken)
+		{
+			using (Log.DebugMethod(String.Format("endpoint={0}, body={1}, headers={2}", endpoint, body, headers)))
+			{
+				return RequestAsync("PUT", endpoint, headers, body, cancellationToken);
+			}
+		}
+
+		#endregion
+
+		public override string ToString()
+		{
+			return string.Format(
+				"{{HttpClient: BaseUrl={0}, AuthToken={1}, UserAgent={2}, RetryPolicy={3}}}",
+				BaseUrl, AuthToken, UserAgent, RetryPolicy);
+		}
+
+		private static async Task<string> GetContentOrThrowAsync(HttpResponseMessage responseMessage)
+		{
+			if (responseMessage.Content != null)
+			{
+				string result;
+				try
+				{
+					result = await responseMessage.Content.ReadAsStringAsync().ConfigureAwait(false);
+				}
+				catch (ArgumentException ae)
+				{
+					Log.Error(ae);
+					// When the declared charset is not supported, the raw bytes are logged one per
+					// char, as Latin-1, before the original exception is rethrown.
+					var cbytes = await responseMessage.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+					var errString = "";
+					foreach (var b in cbytes)
+					{
+                        errString += ((char)b).ToString();
+					}
+                    Log.Error(errString);
+                    throw;
+				}
+
+				Log.Data(String.Format("<- \"{0}\"", result));
+
+				// sniff the result body to check if it's a server error json
+				var match = ServerErrorJsonRegex.Match(result);
+
+				int values;
+				// An error code the ServerError enum does not define is not mapped here and falls
+				// through to the status-code check, so a recognised server error body wins even on
+				// a 2xx status.
+				if (match.Success &&
+					Int32.TryParse(match.Groups["errorNum"].Value, out values) &&
+					Enum.IsDefined(typeof(ServerError), values))
+				{
+					// server returned an error message, throw the appropriate exception
+					throw new ServerErrorException(
+						(ServerError)values,
+						match.Groups["description"].Value,
+						new HttpRequestExceptionWithStatus(
+							responseMessage.StatusCode,
+							String.Format("Response status code does not indicate success: {0} ({1})",
+								responseMessage.StatusCode, responseMessage.ReasonPhrase)));
+				}
+
+				if (!responseMessage.IsSuccessStatusCode)
+				{
+					throw new HttpRequestExceptionWithStatus(
+						responseMessage.StatusCode,
+						String.Format("Response status code does not indicate success: {0} ({1})",
+							responseMessage.StatusCode, responseMessage.ReasonPhrase));
+				}
+
+				return result;
+			}
+
+			// A response without content returns null without checking the status code.
+			return null;
+		}
+
+		private static ByteArrayContent GZipCompressToByteArrayContent(string body)
+		{
+			// The gzip stream must be closed before ToArray so its footer is flushed into the
+			// buffer.
+			var memoryStream = new MemoryStream();
+			using (var gZipStream = new GZipStream(memoryStream, CompressionMode.Compress))
+			{
+				var encoding = Encoding.UTF8;
+				var outBytes = encoding.GetBytes(body);
+				gZipStream.Write(outBytes, 0, outBytes.Length);
+			}
+
+			return new ByteArrayContent(memoryStream.ToArray())
+			{
+				Headers =
+				{ 
+					ContentEncoding = { "gzip" },
+					ContentType = new MediaTypeHeaderValue("application/json")
+				}
+			};
+		}
+
+		private System.Net.Http.HttpClient MakeRequestObj(IEnumerable<KeyValuePair<string, string>> headers)
+		{
+			var handler = new HttpClientHandler();
+			// Replies compressed with gzip or deflate are decompressed transparently where the
+			// handler supports it.
+			if (handler.SupportsAutomaticDecompression)
+			{
+				handler.AutomaticDecompression = System.Net.DecompressionMethods.GZip | System.Net.DecompressionMethods.Deflate;
+			}
+
+			var requestObj = new System.Net.Http.HttpClient(handler);
+
+			requestObj.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+			requestObj.DefaultRequestHeaders.Add("Authorization", "Bearer " + AuthToken);
+			// A zero timeout keeps the HttpClient default instead of setting an immediate timeout.
+			if (RetryPolicy.TimeoutMsec != 0)
+			{
+				requestObj.Timeout = TimeSpan.FromMilliseconds(RetryPolicy.TimeoutMsec);
+			}
+			requestObj.DefaultRequestHeaders.Add("User-Agent", UserAgent);
+
+			if (headers != null)
+			{
+				foreach (var h in headers)
+				{
+					try
+					{
+						// A header that HttpClient rejects is logged and skipped rather than
+						// failing the whole request.
+						requestObj.DefaultRequestHeaders.Add(h.Key, h.Value);
+					}
+					catch (Exception ex)
+					{
+						Log.Error("Unable to add request header: '{0}: {1}'", h.Key, h.Value);
+						Log.Error(ex);
+						if (Debugger.IsAttached)
+						{
+							Debugger.Break();
+						}
+					}
+				}
+			}
+			return requestObj;
+		}
+
+		private async Task<IHttpResponse> RequestAsync(string method, Uri endpoint, IDictionary<string, string> headers, string body, System.Threading.CancellationToken cancellationToken)
+		{
+			// A new client and handler are built for every request and disposed with it.
+			using (var request = MakeRequestObj(headers))
+			{
+				// make an absolute request uri if needed
+				if (!String.IsNullOrEmpty(BaseUrl.AbsolutePath) && BaseUrl.AbsolutePath != "/")
+				{
+					endpoint = new Uri(BaseUrl.AbsolutePath, UriKind.Relative);
+				}
+				var requestUrl = new Uri(BaseUrl, endpoint);
+
+				var logString = String.Format(" -->HTTP {0}: {1}", method, requestUrl);
+				// The Authorization value is masked in the log; caller headers are already in
+				// DefaultRequestHeaders and are appended a second time.
+				logString = request.DefaultRequestHeaders.Aggregate(logString, (current, h) => current + String.Format(" {{{0}={1}}}", h.Key,
+					String.Equals(h.Key, "Authorization", StringComparison.OrdinalIgnoreCase) ? "***" : String.Join(",", h.Value)));
+
+				if ((headers != null) && (headers.Count > 0))
+				{
+					logString = headers.Aggregate(logString, (current, h) => current + String.Format(" {{{0}={1}}}", h.Key, h.Value));
+				}
+				Log.Data(logString);
+				HttpResponseMessage response;
+                // In file mode nothing is sent: the request is written to the file and a fake 201
+                // with {"Response":"OK"} is returned, so callers see success even if the write was
+                // skipped.
+                if (BaseUrl.IsFile)
+                {
+                    var fpw = new FilePayloadWriter(BaseUrl);
+                    var reqHeader = "";
+                    // Here the Authorization header is not masked, so the bearer token is written
+                    // to the file.
+                    reqHeader = request.DefaultRequestHeaders.Aggregate(reqHeader, (current, h) => current + String.Format(" {{{0}={1}}}", h.Key, String.Join(",", h.Value)));
+                    if (headers != null && (headers.Count > 0))
+                    {
+                        reqHeader = headers.Aggregate(reqHeader, (current, h) => current + String.Format(" {{{0}={1}}}", h.Key, h.Value));
+                    }
+                    fpw.WriteToFile(requestUrl, reqHeader ,body); 
+                    response = new HttpResponseMessage(System.Net.HttpStatusCode.Created);
+                    response.Content = new StringContent("{\"Response\":\"OK\"}");
+                } else {
+                    switch (method.ToUpperInvariant())
+                    {
+                        case "DELETE":
+                            response = await request.DeleteAsync(requestUrl, cancellationToken).ConfigureAwait(false);
+                            break;
+                        case "GET":
+                            response = await request.GetAsync(requestUrl, cancellationToken).ConfigureAwait(false);
+                            break;
+                        case "POST":
+                            // POST and PUT bodies are always sent gzip-compressed as JSON.
+                            response = await request.PostAsync(requestUrl, GZipCompressToByteArrayContent(body), cancellationToken).ConfigureAwait(false);
+                            break;
+                        case "PUT":
+                            response = await request.PutAsync(requestUrl, GZipCompressToByteArrayContent(body), cancellationToken).ConfigureAwait(false);
+                            break;
+                        default:
+                            throw new NotSupportedException(String.Format("Method '{0}' is not supported.", method));
+                    }
+
+                    Log.Data(String.Format(" <--HTTP RESULT={0} ({0:D})", response.StatusCode));
+                }
+                var responseText = await GetContentOrThrowAsync(response).ConfigureAwait(false);
+
+				return new HttpResponse(response.StatusCode, responseText);
+			}
+		}
+	}
+}

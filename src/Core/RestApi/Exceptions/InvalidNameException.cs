@@ -1,0 +1,18 @@
+using System;
+using System.Security.Permissions;
+
+namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Exceptions
+{
+    [Serializable]
+    public sealed class InvalidNameException : BaseException
+    {
+        /// <summary>
+        /// The constructor is internal, and a null message falls back to the default text of
+        /// System.Exception.
+        /// </summary>
+        internal InvalidNameException(string message = null, System.Exception innerException = null)
+            : base(message, innerException)
+        {
+        }
+    }
+}
