@@ -124,9 +124,9 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Communication
         System.Uri BaseUrl { get; }
         IXVEVO.PdsmqOldManaged.Core.RestApi.TransientFaultHandling.HttpRetryPolicy RetryPolicy { get; }
         string UserAgent { get; }
-        System.Threading.Tasks.Task<IHttpResponse> DeleteAsync(System.Uri endpoint, System.Collections.Generic.IDictionary<string, string> headers, System.Threading.CancellationToken cancellationToken);
-        System.Threading.Tasks.Task<IHttpResponse> GetAsync(System.Uri endpoint, System.Collections.Generic.IDictionary<string, string> headers, System.Threading.CancellationToken cancellationToken);
-        System.Threading.Tasks.Task<IHttpResponse> PostAsync(System.Uri endpoint, string body, System.Collections.Generic.IDictionary<string, string> headers, System.Threading.CancellationToken cancellationToken);
+        System.Threading.Tasks.Task<IHttpResponse> DeleteAsync(System.Uri endpoint, System.Collections.Generic.IDictionary<string, string> headers = null, System.Threading.CancellationToken cancellationToken = default);
+        System.Threading.Tasks.Task<IHttpResponse> GetAsync(System.Uri endpoint, System.Collections.Generic.IDictionary<string, string> headers = null, System.Threading.CancellationToken cancellationToken = default);
+        System.Threading.Tasks.Task<IHttpResponse> PostAsync(System.Uri endpoint, string body, System.Collections.Generic.IDictionary<string, string> headers = null, System.Threading.CancellationToken cancellationToken = default);
         System.Threading.Tasks.Task<IHttpResponse> PutAsync(System.Uri endpoint, string body, System.Collections.Generic.IDictionary<string, string> headers, System.Threading.CancellationToken cancellationToken);
     }
     internal interface IHttpResponse
@@ -188,7 +188,7 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
     }
     public interface IDeviceManager
     {
-        System.Collections.Generic.IList<IDevice> GetInstalledPrinters();
+        System.Collections.Generic.IList<IXVEVO.PdsmqOldManaged.Extra.Collection.IDevice> GetInstalledPrinters();
     }
     /// <summary>
     /// Field order and sequential layout must stay as declared, because the struct is filled field

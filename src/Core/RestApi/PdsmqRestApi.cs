@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using IXVEVO.PdsmqOldManaged.Common;
 using IXVEVO.PdsmqOldManaged.Core.RestApi.Communication;
-using IXVEVO.PdsmqOldManaged.Core.RestApi.CustomHeaders;
 using IXVEVO.PdsmqOldManaged.Core.RestApi.Exceptions;
 using IXVEVO.PdsmqOldManaged.Core.RestApi.Media;
 using IXVEVO.PdsmqOldManaged.Core.RestApi.TransientFaultHandling;

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using IXVEVO.PdsmqOldManaged.Common;
 using System.Text;
+using System.Data.Linq;
 
 namespace IXVEVO.PdsmqOldManaged.Core.Serialization
 {

@@ -1,3 +1,5 @@
+using IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt;
+
 namespace IXVEVO.PdsmqOldManaged.Extra.Collection
 {
 	/// <summary>

@@ -14,7 +14,7 @@ using IXVEVO.PdsmqOldManaged.Extra.Eventing;
 using IXVEVO.PdsmqOldManaged.Extra.Eventing.EventingActors;
 using IXVEVO.PdsmqOldManaged.Extra.Eventing.EventingObjects;
 using IXVEVO.PdsmqOldManaged.Extra.Eventing.EventingTasks;
-using IXVEVO.PdsmqOldManaged.Extra.Eventing.SessionTracker;
+using static IXVEVO.PdsmqOldManaged.Extra.Eventing.SessionTracker;
 using IXVEVO.PdsmqOldManaged.Extra.Tracking;
 
 namespace IXVEVO.Pdsmq

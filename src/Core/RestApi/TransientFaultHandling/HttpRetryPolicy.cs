@@ -1,5 +1,4 @@
 using IXVEVO.PdsmqOldManaged.Common;
-using IXVEVO.PdsmqOldManaged.Common.Time;
 using IXVEVO.PdsmqOldManaged.Core.Logging;
 using System;
 using System.Runtime.Serialization;

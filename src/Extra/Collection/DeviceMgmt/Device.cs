@@ -4,7 +4,7 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 	/// Status fields start as Unknown so a partially collected device never reports a false True or
 	/// False.
 	/// </summary>
-	class Device : IDevice
+	class Device : Collection.IDevice
 	{
 		public Device()
 		{

@@ -81,9 +81,9 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 		/// Never throws: any failure is logged and an empty list (or the printers added so far) is
 		/// returned.
 		/// </summary>
-		public IList<IDevice> GetInstalledPrinters()
+		public IList<Collection.IDevice> GetInstalledPrinters()
 		{
-			IList<IDevice> devicecollection = new List<IDevice>();
+			IList<Collection.IDevice> devicecollection = new List<Collection.IDevice>();
 			try
 			{
 				var managementScope = new ManagementScope(ManagementPath.DefaultPath);
@@ -131,7 +131,7 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 		/// Returns null for printers missing driver, port, name or default flag, fax drivers and
 		/// Remote Desktop Easy Print queues.
 		/// </summary>
-		IDevice CollectDeviceInfo(ManagementBaseObject printer)
+		Collection.IDevice CollectDeviceInfo(ManagementBaseObject printer)
 		{
 			var driverName = printer.GetPropertyValue(DriverName);
 			var friendlyName = printer.GetPropertyValue(PrinterName);
@@ -156,7 +156,7 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 			foreach(var port in InstalledPorts.Where(port => port.pPortName.ToLower().Contains(portMonitor.ToString().ToLower())))
 			{
 				device.ConnectionType = Convert.ToBoolean(port.fPortType & PortType.NetAttached) ? ConnectionType.Network : ConnectionType.Usb;
-				device.PortMonitor = port.pMonitorName.StartsWith(WsdPort) ? Port.WSDMonitor : Port.StandardTCPMonitor;
+				device.PortMonitor = port.pMonitorName.StartsWith(WsdPort) ? Port.Wsd : Port.Tcpip;
 				foundConnection = true;
 				break;
 			}
@@ -166,7 +166,7 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 			if (!foundConnection || device.ConnectionType == ConnectionType.Usb)
 			{
 				device.ConnectionType = (portMonitor.ToString().StartsWith(UsbPrinter)) ? ConnectionType.Usb : ConnectionType.Network;
-				device.PortMonitor = (portMonitor.ToString().StartsWith(UsbPrinter)) ? Port.UsbMonitor : Port.StandardTCPMonitor;
+				device.PortMonitor = (portMonitor.ToString().StartsWith(UsbPrinter)) ? Port.Usb : Port.Tcpip;
 			}
 
 			var modelName = GetGenericModelName(driverName.ToString());
@@ -278,8 +278,7 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 
 		/// <summary>
 		/// Takes the first ini file whose DeviceInfo GUID is not "unknown", upper-cases it and
-		/// strips a "urn:uuid:" prefix. The prefix match is case-sensitive and runs after
-		/// upper-casing.
+		/// strips a "urn:uuid:" prefix (matched in upper case, after upper-casing).
 		/// </summary>
 		string GetUuidFromKarnakPath(string modelName)
 		{
@@ -299,7 +298,7 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 				}
 			}
 
-			return uuid.Replace(UrnUuid, string.Empty);
+			return uuid.Replace(UrnUuid.ToUpper(), string.Empty);
 		}
 
 		/// <summary>

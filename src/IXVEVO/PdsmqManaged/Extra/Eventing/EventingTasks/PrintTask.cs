@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 
-using IXVEVO.PdsmqManaged.Properties;
+using IXVEVO.PdsmqOldManaged.Properties;
+using IXVEVO.PdsmqOldManaged.Extra.Eventing;
+using IXVEVO.PdsmqOldManaged.Extra.Eventing.EventingTasks;
 
 namespace IXVEVO.PdsmqManaged.Extra.Eventing.EventingTasks
 {
