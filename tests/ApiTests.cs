@@ -9,7 +9,9 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using IXVEVO.PdsmqManaged.Extra.Collection;
 using IXVEVO.PdsmqOldManaged.Core.RestApi;
+using IXVEVO.PdsmqManaged.Extra.Eventing.EventingTasks;
 using IXVEVO.PdsmqOldManaged.Core.Utils;
+using IXVEVO.PdsmqOldManaged.Extra.Eventing.EventingTasks;
 using IXVEVO.PdsmqOldManaged.Extra.Tracking;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -300,6 +302,37 @@ namespace IXVEVO.Pdsmq.Tests
             Assert.Equal("Model 1", (string) byQueue["sys_printer_discoverylist"]["sys_printer_discovery_modelname"]);
             Assert.Equal("42", (string) byQueue["dev_detail_ledm"]["pages"]);
             Assert.Equal("sys_info_base/1.0.0", (string) byQueue["sys_info_base"]["schema"]);
+        }
+
+        [Fact]
+        public async Task PublicTaskClasses_PostThroughTheTracker()
+        {
+            var generic = new GenericTask();
+            var image = new ImageAcquireTask();
+            // PrintTask's and SaveTask's constructors are marked obsolete as errors: made as compiled callers make them
+            var print = (PrintTask) Activator.CreateInstance(typeof(PrintTask), new object[] { null });
+            var save = (SaveTask) Activator.CreateInstance(typeof(SaveTask), new object[] { null });
+            var scan = new ScanSendToTask();
+            var arrived = await InSession(async () =>
+            {
+                foreach (var initiated in new[] { generic.Initiated(), image.Initiated(), print.Initiated(), save.Initiated(), scan.Initiated() })
+                    await AutoTracker.Instance.PostEventAsync(initiated);
+                await AutoTracker.Instance.PostEventAsync(generic.Completed("success", new GenericTaskDetails("x-org_code_task_sync/1.0")));
+                await AutoTracker.Instance.PostEventAsync(image.Completed("success", new ImageAcquireTaskDetails(
+                    ImageAcquireTaskDetails.ItemType.Document, 2.5f, ImageAcquireTaskDetails.Source.Camera, ImageAcquireTaskDetails.MimeType.ApplicationPdf, 1)));
+                await AutoTracker.Instance.PostEventAsync(print.Completed("success", new PrintTaskDetails("app", PrintTaskDetails.PrintType.Document, 2)));
+                await AutoTracker.Instance.PostEventAsync(save.Completed("success", new SaveTaskDetails("app", SaveTaskDetails.SaveType.Document, 3)));
+                await AutoTracker.Instance.PostEventAsync(scan.Completed("success", new ScanSendToTaskDetails(ScanSendToTaskDetails.Shortcut.SavePdf,
+                    ScanSendToTaskDetails.ShortcutVariance.Original, ScanSendToTaskDetails.MimeType.Unknown, ScanSendToTaskDetails.Destination.Folder, 4)));
+            });
+
+            Assert.Equal(10, arrived.Count);
+            for (var i = 0; i < 5; i++)
+            {
+                Assert.Equal(arrived[i].Body["app_event_object_label"], arrived[i + 5].Body["app_event_object_label"]);
+                Assert.Equal("success", (string) arrived[i + 5].Body["app_event_task_result"]);
+                Assert.NotEmpty(arrived[i + 5].Body["app_event_details"]);
+            }
         }
 
         [Fact]

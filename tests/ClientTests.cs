@@ -12,6 +12,7 @@ using IXVEVO.PdsmqOldManaged.Core.Client.Buffered;
 using IXVEVO.PdsmqOldManaged.Core.RestApi;
 using IXVEVO.PdsmqOldManaged.Core.RestApi.Media;
 using PdsmqServer;
+using IXVEVO.PdsmqOldManaged.Core.RestApi.TransientFaultHandling;
 using Xunit;
 
 namespace IXVEVO.Pdsmq.Tests
@@ -137,7 +138,10 @@ namespace IXVEVO.Pdsmq.Tests
             listener.Stop();
             using (var server = new Server(port, "token"))
             using (var client = new BufferedClient(new ClientOptions
-                   {ServerUrl = new Uri($"http://127.0.0.1:{port}/"), ValidationToken = "token", AppName = "ClientTests"}))
+                   {
+                       ServerUrl = new Uri($"http://127.0.0.1:{port}/"), ValidationToken = "token", AppName = "ClientTests",
+                       RetryPolicy = new HttpRetryPolicy(new HttpTransientErrorClassifier(), new ExponentialBackoffStrategy())
+                   }))
             {
                 server.Start();
                 var project = await client.CreateProjectAsync("demo");

@@ -67,6 +67,27 @@ namespace IXVEVO.Pdsmq.Tests
         }
 
         [Fact]
+        public async Task FileBaseUrl_WritesThePayloadToAFileInsteadOfSending()
+        {
+            var file = $"pdsmq-payload-{Guid.NewGuid():N}.txt";
+            try
+            {
+                var api = new PdsmqRestApi(new Uri(System.IO.Path.Combine(System.IO.Path.GetTempPath(), file)), Token);
+                var message = new Message("{\"n\":1}");
+                await api.PostMessagesAsync("project", "events", new[] {message}, messageFormat: MessageFormat.Json);
+
+                Assert.Equal(Message.StatusType.Sent, message.Status);
+                var written = System.IO.File.ReadAllText(file);
+                Assert.StartsWith("file:///", written);
+                Assert.Contains("=?media_type:application/json?={\\\"n\\\":1}", written);
+            }
+            finally
+            {
+                System.IO.File.Delete(file);
+            }
+        }
+
+        [Fact]
         public async Task ServerErrors_MapToTheLibrarysExceptions()
         {
             using (var server = StartServer())

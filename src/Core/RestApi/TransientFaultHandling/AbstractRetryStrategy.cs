@@ -9,6 +9,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.TransientFaultHandling
   /// An abstract <see cref="AbstractRetryStrategy"/>.
   /// </summary>
   [DataContract(IsReference = true)]
+  [KnownType(typeof(ExponentialBackoffStrategy))]
   [KnownType(typeof(FixedIntervalStrategy))]
   [KnownType(typeof(IncrementalStrategy))]
   public abstract class AbstractRetryStrategy

@@ -11,6 +11,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.TransientFaultHandling
   /// Represents a retry strategy that determines the number of retry attempts and the interval between retries.
   /// </summary>
   [DataContract(IsReference = true)]
+  [KnownType(typeof(ExponentialBackoffStrategy))]
   [KnownType(typeof(FixedIntervalStrategy))]
   [KnownType(typeof(HttpTransientErrorClassifier))]
   [KnownType(typeof(IncrementalStrategy))]

@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using IXVEVO.PdsmqOldManaged.Core.Logging;
+using IXVEVO.PdsmqOldManaged.Core.RestApi.TransientFaultHandling;
+using Xunit;
+
+namespace IXVEVO.Pdsmq.Tests
+{
+    public class LoggingAndRetryTests
+    {
+        [Fact]
+        public void Logger_ConfiguredFromFactorySettings_WritesErrorsToItsFilesAndDropsDebug()
+        {
+            var token = Guid.NewGuid().ToString();
+            var log = new LogHelper(typeof(LoggingAndRetryTests).FullName);
+            log.Error("error {0}", token);
+            log.Debug("debug {0}", token);
+            Logger.Flush();
+
+            // The factory settings say Log=on, LogLevel=error.
+            var folder = Path.Combine(Path.GetTempPath(), @"IXVEVO\PDSMQ");
+            Assert.Contains("error " + token, File.ReadAllText(Path.Combine(folder, "Pdsmq.Error.txt")));
+            Assert.DoesNotContain("debug " + token, File.ReadAllText(Path.Combine(folder, "Pdsmq.Log.txt")));
+        }
+
+        [Fact]
+        public void RetryStrategies_GiveTheirDelaysUntilTheRetryCount()
+        {
+            var fixedInterval = new FixedIntervalStrategy(2, TimeSpan.FromSeconds(1)).GetShouldRetry();
+            Assert.True(fixedInterval(1, null, out var delay));
+            Assert.Equal(TimeSpan.FromSeconds(1), delay);
+            Assert.False(fixedInterval(2, null, out delay));
+
+            var incremental = new IncrementalStrategy(3, TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(2)).GetShouldRetry();
+            Assert.True(incremental(2, null, out delay));
+            Assert.Equal(TimeSpan.FromSeconds(5), delay);
+            Assert.False(incremental(3, null, out delay));
+
+            var exponential = new ExponentialBackoffStrategy(5, TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(4), TimeSpan.FromSeconds(1)).GetShouldRetry();
+            Assert.True(exponential(0, null, out delay));
+            Assert.Equal(TimeSpan.FromSeconds(1), delay);
+            Assert.True(exponential(1, null, out delay));
+            Assert.InRange(delay.TotalMilliseconds, 1800, 2200);
+            Assert.True(exponential(4, null, out delay));
+            Assert.Equal(TimeSpan.FromSeconds(4), delay);
+            Assert.False(exponential(5, null, out delay));
+        }
+    }
+}
