@@ -73,13 +73,14 @@ namespace IXVEVO.Pdsmq.Tests
             try
             {
                 var api = new PdsmqRestApi(new Uri(System.IO.Path.Combine(System.IO.Path.GetTempPath(), file)), Token);
-                var message = new Message("{\"n\":1}");
+                var message = new Message("{\"record\":{\"pages\":\"42\"},\"kind\":\"ledm\"}");
                 await api.PostMessagesAsync("project", "events", new[] {message}, messageFormat: MessageFormat.Json);
 
                 Assert.Equal(Message.StatusType.Sent, message.Status);
                 var written = System.IO.File.ReadAllText(file);
                 Assert.StartsWith("file:///", written);
-                Assert.Contains("=?media_type:application/json?={\\\"n\\\":1}", written);
+                Assert.Contains("Bearer " + Token, written);
+                Assert.Contains("pages=42", written);
             }
             finally
             {
