@@ -45,11 +45,8 @@ namespace IXVEVO.Pdsmq.Tests
         {
             if (AppDomain.CurrentDomain.GetData(ChildDomainKey) != null) return;
 
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint) listener.LocalEndpoint).Port;
-            listener.Stop();
-
+            // The override comes first: making the server logs, and the first log line reads the settings.
+            var port = FreePort();
             var config = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PdsmqConfig.xml"));
             config.Root.Element("ServerUrl").Value = $"http://127.0.0.1:{port}/";
             config.Root.Element("ValidationToken").Value = Token;
@@ -59,6 +56,25 @@ namespace IXVEVO.Pdsmq.Tests
 
             Server = new PdsmqServer.Server(port, Token);
             Server.Start();
+        }
+
+        /// <summary>
+        /// Starts a stand-in server on a free port of 127.0.0.1.
+        /// </summary>
+        internal static PdsmqServer.Server Start(string token)
+        {
+            var server = new PdsmqServer.Server(FreePort(), token);
+            server.Start();
+            return server;
+        }
+
+        private static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint) probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
     }
 

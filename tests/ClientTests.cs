@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using System.Xml;
@@ -11,7 +9,6 @@ using IXVEVO.PdsmqOldManaged.Core.Client;
 using IXVEVO.PdsmqOldManaged.Core.Client.Buffered;
 using IXVEVO.PdsmqOldManaged.Core.RestApi;
 using IXVEVO.PdsmqOldManaged.Core.RestApi.Media;
-using PdsmqServer;
 using IXVEVO.PdsmqOldManaged.Core.RestApi.TransientFaultHandling;
 using Xunit;
 
@@ -132,18 +129,13 @@ namespace IXVEVO.Pdsmq.Tests
         [Fact]
         public async Task SerializeState_NamesTheOptions_AndARestoredClientSendsWhatWasBuffered()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint) listener.LocalEndpoint).Port;
-            listener.Stop();
-            using (var server = new Server(port, "token"))
+            using (var server = TestServer.Start("token"))
             using (var client = new BufferedClient(new ClientOptions
                    {
-                       ServerUrl = new Uri($"http://127.0.0.1:{port}/"), ValidationToken = "token", AppName = "ClientTests",
+                       ServerUrl = server.BaseUrl, ValidationToken = "token", AppName = "ClientTests",
                        RetryPolicy = new HttpRetryPolicy(new HttpTransientErrorClassifier(), new ExponentialBackoffStrategy())
                    }))
             {
-                server.Start();
                 var project = await client.CreateProjectAsync("demo");
                 await client.CreateQueueAsync(project.ProjectId, "events");
                 client.Pause();
@@ -151,7 +143,7 @@ namespace IXVEVO.Pdsmq.Tests
 
                 var xml = client.SerializeState();
                 Assert.Contains("ClientTests", xml);
-                Assert.Contains($"http://127.0.0.1:{port}/", xml);
+                Assert.Contains(server.BaseUrl.ToString(), xml);
 
                 using (var restored = (AbstractClient) new DataContractSerializer(typeof(AbstractClient))
                            .ReadObject(XmlReader.Create(new StringReader(xml))))

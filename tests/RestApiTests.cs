@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using IXVEVO.PdsmqOldManaged.Core.RestApi;
@@ -16,17 +15,6 @@ namespace IXVEVO.Pdsmq.Tests
     public class RestApiTests
     {
         private const string Token = "test-token";
-
-        private static PdsmqServer.Server StartServer()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint) probe.LocalEndpoint).Port;
-            probe.Stop();
-            var server = new PdsmqServer.Server(port, Token);
-            server.Start();
-            return server;
-        }
 
         private static async Task ProjectsQueuesAndMessages(PdsmqRestApi api)
         {
@@ -54,7 +42,7 @@ namespace IXVEVO.Pdsmq.Tests
         [Fact]
         public async Task ProjectsQueuesAndMessages_OverHttp()
         {
-            using (var server = StartServer())
+            using (var server = TestServer.Start(Token))
             {
                 await ProjectsQueuesAndMessages(new PdsmqRestApi(server.BaseUrl, Token));
             }
@@ -91,7 +79,7 @@ namespace IXVEVO.Pdsmq.Tests
         [Fact]
         public async Task ServerErrors_MapToTheLibrarysExceptions()
         {
-            using (var server = StartServer())
+            using (var server = TestServer.Start(Token))
             {
                 var api = new PdsmqRestApi(server.BaseUrl, Token);
                 var project = await api.CreateProjectAsync("metrics");
@@ -110,7 +98,7 @@ namespace IXVEVO.Pdsmq.Tests
         [Fact]
         public async Task WrongToken_IsAccessDenied()
         {
-            using (var server = StartServer())
+            using (var server = TestServer.Start(Token))
             {
                 await Assert.ThrowsAsync<AccessDeniedException>(() => new PdsmqRestApi(server.BaseUrl, "wrong").BindAsync());
             }
