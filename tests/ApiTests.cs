@@ -133,7 +133,7 @@ namespace IXVEVO.Pdsmq.Tests
         /// <summary>
         /// Runs a static method in a new AppDomain, where the settings are read anew.
         /// </summary>
-        private static object InNewDomain(CrossAppDomainDelegate method, string subfolder = null)
+        internal static object InNewDomain(CrossAppDomainDelegate method, string subfolder = null)
         {
             var domain = AppDomain.CreateDomain("settings", null, AppDomain.CurrentDomain.SetupInformation);
             try
@@ -267,6 +267,10 @@ namespace IXVEVO.Pdsmq.Tests
                 await Api.ScreenDisplayedAsync(null, null, null, null);
                 await Api.FormSubmittedAsync("org", "code", "sign_up_now", "1.0", new Dictionary<string, string>());
                 await Api.TrackLedmDetailsAsync(null);
+                // A long name ending in a space is refused at once, not after endless backtracking.
+                var longName = new string('a', 40) + " ";
+                Assert.True(Task.Run(() => Api.StartupAsync(longName, Api.WhyType.StartApp, Api.HowType.DesktopShortcut)).Wait(TimeSpan.FromSeconds(10)));
+                Assert.True(Task.Run(() => Api.AdClickedAsync(Api.AdType.Unknown, "product", longName, "variant", null, null, "home", null, "ok")).Wait(TimeSpan.FromSeconds(10)));
             });
 
             Assert.Empty(arrived);

@@ -66,6 +66,26 @@ namespace IXVEVO.Pdsmq.Tests
         }
 
         [Fact]
+        public void TaskDetails_WriteFractionsInvariantUnderACommaDecimalCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var download = new FileDownloadTaskDetails("driver.exe", "https://example.com/driver.exe", 1.5);
+                var image = new ImageAcquireTaskDetails(ImageAcquireTaskDetails.ItemType.Photo, 12.34f,
+                    ImageAcquireTaskDetails.Source.Camera, ImageAcquireTaskDetails.MimeType.ImageJpg, 1);
+
+                Assert.Equal("1.5", download.Dictionary.Dictionary["download_size"]);
+                Assert.Equal("12.3", image.Dictionary.Dictionary["image_acquire_megapixels"]);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void Task_CopiesContext_CallersContextUnchanged()
         {
             var context = Context();

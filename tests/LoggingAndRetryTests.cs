@@ -1,7 +1,11 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading.Tasks;
 using IXVEVO.PdsmqOldManaged.Core.Logging;
 using IXVEVO.PdsmqOldManaged.Core.RestApi.TransientFaultHandling;
+using IXVEVO.PdsmqOldManaged.Core.Utils;
 using Xunit;
 
 namespace IXVEVO.Pdsmq.Tests
@@ -21,6 +25,31 @@ namespace IXVEVO.Pdsmq.Tests
             var folder = Path.Combine(Path.GetTempPath(), @"IXVEVO\PDSMQ");
             Assert.Contains("error " + token, File.ReadAllText(Path.Combine(folder, "Pdsmq.Error.txt")));
             Assert.DoesNotContain("debug " + token, File.ReadAllText(Path.Combine(folder, "Pdsmq.Log.txt")));
+        }
+
+        [Fact]
+        public void FileListener_FinalizedOne_LeavesTheOthersWriting()
+        {
+            var finalized = new FileListener("finalized");
+            typeof(FileListener).GetMethod("Finalize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(finalized, null);
+
+            var token = Guid.NewGuid().ToString();
+            new FileListener("other").OnLogMessage(SeverityLevel.Error, 1, "listener " + token);
+
+            Assert.Contains("listener " + token, File.ReadAllText(Path.Combine(Path.GetTempPath(), @"IXVEVO\PDSMQ", "Pdsmq.Error.txt")));
+        }
+
+        private static void ReadSettingsFirst() =>
+            AppDomain.CurrentDomain.SetData("result", Settings.GetInstanceAsync().Result != null);
+
+        [Fact]
+        public void Logger_FirstUsedWhileTheSettingsLoad_DoesNotHang()
+        {
+            // Reading the settings first logs the settings path, which starts the Logger, which
+            // reads the settings too.
+            var read = Task.Run(() => ApiTests.InNewDomain(ReadSettingsFirst));
+            Assert.True(read.Wait(TimeSpan.FromSeconds(30)));
+            Assert.Equal(true, read.Result);
         }
 
         [Fact]
@@ -44,6 +73,24 @@ namespace IXVEVO.Pdsmq.Tests
             Assert.True(exponential(4, null, out delay));
             Assert.Equal(TimeSpan.FromSeconds(4), delay);
             Assert.False(exponential(5, null, out delay));
+
+            // A late retry of a long policy waits the maximum.
+            var longPolicy = new ExponentialBackoffStrategy(40, TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(30), TimeSpan.FromSeconds(10)).GetShouldRetry();
+            Assert.True(longPolicy(32, null, out delay));
+            Assert.Equal(TimeSpan.FromSeconds(30), delay);
+        }
+
+        [Fact]
+        public void StatusException_SerializesWithItsStatusCode()
+        {
+            var formatter = new BinaryFormatter();
+            using (var stream = new MemoryStream())
+            {
+                formatter.Serialize(stream, new HttpRequestExceptionWithStatus(System.Net.HttpStatusCode.ServiceUnavailable, "busy"));
+                stream.Position = 0;
+
+                Assert.Equal(System.Net.HttpStatusCode.ServiceUnavailable, ((HttpRequestExceptionWithStatus) formatter.Deserialize(stream)).StatusCode);
+            }
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using IXVEVO.PdsmqOldManaged.Core.RestApi;
+using IXVEVO.PdsmqOldManaged.Core.RestApi.Communication;
 using IXVEVO.PdsmqOldManaged.Core.RestApi.Exceptions;
 using IXVEVO.PdsmqOldManaged.Core.RestApi.Media;
 using IXVEVO.PdsmqOldManaged.Core.RestApi.TransientFaultHandling;
@@ -67,6 +68,7 @@ namespace IXVEVO.Pdsmq.Tests
                 Assert.Equal(Message.StatusType.Sent, message.Status);
                 var written = System.IO.File.ReadAllText(file);
                 Assert.StartsWith("file:///", written);
+                Assert.Contains(file + "/projects/project/queues/events/messages", written);
                 Assert.Contains("Bearer " + Token, written);
                 Assert.Contains("pages=42", written);
             }
@@ -74,6 +76,14 @@ namespace IXVEVO.Pdsmq.Tests
             {
                 System.IO.File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void HttpClient_ToString_MasksTheToken()
+        {
+            var text = new HttpClient(new Uri("http://127.0.0.1/"), "secret-token", "agent").ToString();
+
+            Assert.DoesNotContain("secret-token", text);
         }
 
         [Fact]

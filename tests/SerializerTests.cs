@@ -41,6 +41,9 @@ namespace IXVEVO.Pdsmq.Tests
             Assert.False(string.IsNullOrEmpty(first));
             Assert.Equal(first, SessionId(serializer));
             Assert.Equal(new[] {SessionStateChangedEventArgs.StateChangeType.Started}, changes.ToArray());
+            serializer.ManageSessionId = false;
+            serializer.ManageSessionId = true;
+            Assert.False(string.IsNullOrEmpty(SessionId(serializer)));
 
             serializer.SessionIdTimeoutMsec = 0;
             Thread.Sleep(20);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
@@ -40,7 +41,7 @@ namespace IXVEVO.PdsmqOldManaged.Common
         }
 
         // NullOrEmpty (generic)
-        internal static T ParamNullOrEmpty<T>(T paramValue, string paramName) where T : ICollection<T>
+        internal static T ParamNullOrEmpty<T>(T paramValue, string paramName) where T : ICollection
         {
             return ThrowIfNullOrEmpty(paramValue, paramName);
         }
@@ -120,7 +121,7 @@ namespace IXVEVO.PdsmqOldManaged.Common
         }
 
         // NullOrEmpty (generic)
-        internal static T PropNullOrEmpty<T>(T newValue, [CallerMemberName] string propName = null) where T : ICollection<T>
+        internal static T PropNullOrEmpty<T>(T newValue, [CallerMemberName] string propName = null) where T : ICollection
         {
             return ThrowIfNullOrEmpty(newValue, propName ?? MissingPropName);
         }
@@ -228,7 +229,7 @@ namespace IXVEVO.PdsmqOldManaged.Common
         }
 
         // NullOrEmpty (Generic)
-        private static T ThrowIfNullOrEmpty<T>(T value, string name) where T : ICollection<T>
+        private static T ThrowIfNullOrEmpty<T>(T value, string name) where T : ICollection
         {
             if (value == null)
             {

@@ -4,16 +4,15 @@ namespace IXVEVO.PdsmqOldManaged.Common
 {
     internal static class UriExtensions
     {
-        // Compares the full URIs, ignoring case.
+        // Compares scheme, host and port, ignoring case.
         // ReSharper disable once InconsistentNaming
         internal static bool RefersToSameServerAs(this Uri instance, Uri other)
         {
             ThrowIf.ParamNull(instance, "instance");
             ThrowIf.ParamNull(other, "other");
 
-            // Compares whole URI strings, so paths and queries must match too; differing only in
-            // letter case counts as the same.
-            return string.Equals(instance.ToString(), other.ToString(), StringComparison.OrdinalIgnoreCase);
+            // Paths and queries play no part; differing only in letter case counts as the same.
+            return Uri.Compare(instance, other, UriComponents.SchemeAndServer, UriFormat.SafeUnescaped, StringComparison.OrdinalIgnoreCase) == 0;
         }
     }
 }

@@ -574,11 +574,11 @@ namespace IXVEVO.PdsmqOldManaged.Core.Client
         {
             using (Log.DebugMethod($"{nameof(context)}={context}"))
             {
-                RestApi = PdsmqRestApiFrom(_options);
-                RestApi.StatusChanged += OnStatusChanged;
-
                 if (_options == null)
                     throw new InvalidOperationException("Invalid object state after deserialization");
+
+                RestApi = PdsmqRestApiFrom(_options);
+                RestApi.StatusChanged += OnStatusChanged;
             }
         }
 

@@ -56,9 +56,10 @@ namespace IXVEVO.PdsmqOldManaged.Core.Logging
         private static string _masterLogFile;
 
         /// <summary>
-        /// One-instance-of-this-assembly-only mutual exclusivity control.
+        /// One-instance-of-this-assembly-only mutual exclusivity control: each listener holds its
+        /// own handle to the one named mutex.
         /// </summary>
-        private static Mutex _mutex = new Mutex(initiallyOwned: false, name: @"Global\PdsmqLoggingMutex");
+        private Mutex _mutex = new Mutex(initiallyOwned: false, name: @"Global\PdsmqLoggingMutex");
 
         /// <summary>
         /// Constructor; provided a name in case we have multiple listeners configured
@@ -76,8 +77,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.Logging
         /// </summary>
         ~FileListener()
         {
-            // The mutex is static and shared, so finalizing any one instance disposes it for every
-            // FileListener.
+            // Only this instance's handle is closed; the other listeners keep theirs.
             if (_mutex != null)
             {
                 _mutex.Dispose(); _mutex = null;  // (Added 1/27/2016.)

@@ -101,13 +101,14 @@ namespace IXVEVO.PdsmqOldManaged.Core.Logging
                 new FileListener("__DEFAULT_FILE_LISTENER__"),
             };
 
-            // Blocks the static constructor until the settings are read; ConfigureAwait(false)
-            // inside lets the continuation run without the caller's context.
+            // The load is started, not waited on: it finishes here when the settings are at hand,
+            // and otherwise on the thread that completes it, after this type initializer, which
+            // that thread could not enter while it blocked.
             try
             {   //  Tries to pull the file-based settings into the Logger instance.
                 // If the settings can't be read, logging is enabled until
                 // the default date.
-                LoadLogSettingsAsync().Wait();
+                _ = LoadLogSettingsAsync();
             }
             catch (Exception ex)
             {

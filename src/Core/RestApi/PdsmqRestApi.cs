@@ -176,12 +176,17 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi
                     // The logging handler is attached only around this call, so retry attempts
                     // made while creating a project are logged.
                     RetryPolicy.Retrying += retryingHandler;
-
-                    response = await RetryPolicy.ExecuteAsync(
-                        () => _httpClient.PostAsync(endpoint, createProjectRequest, cancellationToken: cancellationToken),
-                        cancellationToken);
-
-                    RetryPolicy.Retrying -= retryingHandler;
+                    try
+                    {
+                        response = await RetryPolicy.ExecuteAsync(
+                            () => _httpClient.PostAsync(endpoint, createProjectRequest, cancellationToken: cancellationToken),
+                            cancellationToken);
+                    }
+                    finally
+                    {
+                        // Detached also when the call fails, so handlers do not pile up on the policy.
+                        RetryPolicy.Retrying -= retryingHandler;
+                    }
                 }
                 catch (ServerErrorException e)
                 {

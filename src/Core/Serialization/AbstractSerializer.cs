@@ -61,6 +61,9 @@ namespace IXVEVO.PdsmqOldManaged.Core.Serialization
                 _manageSessionId = value;
                 if (value)
                 {
+                    // A new id is assigned at once, so turning management back on gives messages
+                    // an id again.
+                    _commonKvps[SessionIdKey] = Guid.NewGuid().ToString();
                     // The refresh runs while _sessionState is still Initialized, so it raises
                     // Started during construction, before any handler can subscribe.
                     RefreshSessionId();
@@ -283,13 +286,13 @@ namespace IXVEVO.PdsmqOldManaged.Core.Serialization
         {
             var comma = string.Empty;
             var buffer = new StringBuilder();
-            buffer.Append("{{Dictionary<string, object>: [");
+            buffer.Append("{Dictionary<string, object>: [");
             foreach (var kvp in _commonKvps)
             {
                 buffer.AppendFormat("{0}{{\"{1}\", \"{2}\"}}", comma, kvp.Key, kvp.Value);
                 comma = ", ";
             }
-            buffer.Append("]}}");
+            buffer.Append("]}");
             return $"{{AbstractSerializer: CollisionOption={CollisionOption}, LastAccess={_lastAccess:HH:mm:ss ffff}, ManageSessionId={ManageSessionId}, SessionIdTimeoutMsec={SessionIdTimeoutMsec:#,0} msec ({SessionIdTimeoutMsec/1000.0/60.0:#,0} minutes), CommonKvps={buffer}}}";
         }
 

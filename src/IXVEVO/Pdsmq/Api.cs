@@ -80,7 +80,7 @@ namespace IXVEVO.Pdsmq
         /// allowed only inside. For example, "My App" matches, but " My App" and "My App " do not.
         /// The name must be at least one character.
         /// </summary>
-        private static readonly Regex RegexAppName = new Regex(@"^[^\x00-\x20\x80-\x9f]+([^\x00-\x1f\x80-\x9f]+[^\x00-\x20\x80-\x9f])*$", RegexOptsIgnoreCase);
+        private static readonly Regex RegexAppName = new Regex(@"^[^\x00-\x20\x80-\x9f]([^\x00-\x1f\x80-\x9f]*[^\x00-\x20\x80-\x9f])?$", RegexOptsIgnoreCase);
         /// <summary>
         /// A BIID is either the literal "unknown" or exactly 64 lowercase hex characters. Uppercase
         /// hex fails because RegexOpts has no IgnoreCase.
@@ -90,17 +90,17 @@ namespace IXVEVO.Pdsmq
         /// This is the same shape as RegexAppName, but wrapped in ")?" so that an empty string also
         /// matches. A required campaign name can therefore be "" but not null.
         /// </summary>
-        private static readonly Regex RegexCampaignName = new Regex(@"^([^\x00-\x20\x80-\x9f]+([^\x00-\x1f\x80-\x9f]+[^\x00-\x20\x80-\x9f])*)?$", RegexOptsIgnoreCase);
+        private static readonly Regex RegexCampaignName = new Regex(@"^([^\x00-\x20\x80-\x9f]([^\x00-\x1f\x80-\x9f]*[^\x00-\x20\x80-\x9f])?)?$", RegexOptsIgnoreCase);
         /// <summary>
         /// Like the campaign name pattern, an empty product name matches; only null fails the
         /// required check.
         /// </summary>
-        private static readonly Regex RegexCampaignProductName = new Regex(@"^([^\x00-\x20\x80-\x9f]+([^\x00-\x1f\x80-\x9f]+[^\x00-\x20\x80-\x9f])*)?$", RegexOptsIgnoreCase);
+        private static readonly Regex RegexCampaignProductName = new Regex(@"^([^\x00-\x20\x80-\x9f]([^\x00-\x1f\x80-\x9f]*[^\x00-\x20\x80-\x9f])?)?$", RegexOptsIgnoreCase);
         /// <summary>
         /// Like the campaign name pattern, an empty variant matches; only null fails the required
         /// check.
         /// </summary>
-        private static readonly Regex RegexCampaignVariant = new Regex(@"^([^\x00-\x20\x80-\x9f]+([^\x00-\x1f\x80-\x9f]+[^\x00-\x20\x80-\x9f])*)?$", RegexOptsIgnoreCase);
+        private static readonly Regex RegexCampaignVariant = new Regex(@"^([^\x00-\x20\x80-\x9f]([^\x00-\x1f\x80-\x9f]*[^\x00-\x20\x80-\x9f])?)?$", RegexOptsIgnoreCase);
         /// <summary>
         /// Lowercase ASCII letters only, with at least one. The code name is built into the form
         /// and report keys, which is why underscores and digits are excluded.
@@ -149,7 +149,7 @@ namespace IXVEVO.Pdsmq
         /// This is the same shape as RegexAppName: no leading or trailing space and at least one
         /// character. For example, "Letter 8.5x11" matches.
         /// </summary>
-        private static readonly Regex RegexPaperSize = new Regex(@"^[^\x00-\x20\x80-\x9f]+([^\x00-\x1f\x80-\x9f]+[^\x00-\x20\x80-\x9f])*$", RegexOptsIgnoreCase);
+        private static readonly Regex RegexPaperSize = new Regex(@"^[^\x00-\x20\x80-\x9f]([^\x00-\x1f\x80-\x9f]*[^\x00-\x20\x80-\x9f])?$", RegexOptsIgnoreCase);
         /// <summary>
         /// This is one or two lowercase words joined by a single underscore, the same rule as form
         /// names.

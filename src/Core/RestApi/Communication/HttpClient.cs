@@ -92,7 +92,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Communication
 		{
 			return string.Format(
 				"{{HttpClient: BaseUrl={0}, AuthToken={1}, UserAgent={2}, RetryPolicy={3}}}",
-				BaseUrl, AuthToken, UserAgent, RetryPolicy);
+				BaseUrl, "***", UserAgent, RetryPolicy);
 		}
 
 		private static async Task<string> GetContentOrThrowAsync(HttpResponseMessage responseMessage)
@@ -229,10 +229,10 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Communication
 			// A new client and handler are built for every request and disposed with it.
 			using (var request = MakeRequestObj(headers))
 			{
-				// make an absolute request uri if needed
+				// make an absolute request uri if needed: the endpoint goes below the base URL's path
 				if (!String.IsNullOrEmpty(BaseUrl.AbsolutePath) && BaseUrl.AbsolutePath != "/")
 				{
-					endpoint = new Uri(BaseUrl.AbsolutePath, UriKind.Relative);
+					endpoint = new Uri(BaseUrl.AbsolutePath.TrimEnd('/') + endpoint.OriginalString, UriKind.Relative);
 				}
 				var requestUrl = new Uri(BaseUrl, endpoint);
 

@@ -27,9 +27,8 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Exceptions
 			: base(message ?? errorCode.GetDescription(), innerException)
 		{
 			ErrorCode = errorCode;
-			// Details always holds the enum description, even when the message passed in is the
-			// server's own text, so the two can differ.
-			Details = errorCode.GetDescription();
+			// Details holds the server's own text when one is given, else the enum description.
+			Details = message ?? errorCode.GetDescription();
 		}
 
 		private ServerErrorException(SerializationInfo info, StreamingContext context)

@@ -115,11 +115,11 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.TransientFaultHandling
         {
           var random = new Random();
           // The growing part is (2^n - 1) times a random 80% to 120% of deltaBackoff, with the
-          // upper bound exclusive. With the default 10 s delta, n = 0 adds nothing and n = 1 adds
-          // 8,000 to 11,999 ms.
-          var delta = (int)((Math.Pow(2.0, currentRetryCount) - 1.0) * random.Next(
+          // upper bound exclusive, kept as a double so a late retry cannot overflow an int. With
+          // the default 10 s delta, n = 0 adds nothing and n = 1 adds 8,000 to 11,999 ms.
+          var delta = (Math.Pow(2.0, currentRetryCount) - 1.0) * random.Next(
             (int)(_deltaBackoff.TotalMilliseconds * 0.8),
-            (int)(_deltaBackoff.TotalMilliseconds * 1.2)));
+            (int)(_deltaBackoff.TotalMilliseconds * 1.2));
           // The wait is capped at maxBackoff. With the defaults (1 s min, 30 s max, 10 s delta), n
           // = 0 waits 1,000 ms and n = 1 waits 9,000 to 12,999 ms. From n = 3 on, 7 × 8,000 +
           // 1,000 exceeds 30,000, so every wait is 30,000 ms.

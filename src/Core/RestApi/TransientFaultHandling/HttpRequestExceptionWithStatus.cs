@@ -40,7 +40,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.TransientFaultHandling
     public override void GetObjectData(SerializationInfo info, StreamingContext context)
     {
       base.GetObjectData(info, context);
-      info.AddValue("StatusCode", StatusCode, typeof(string));
+      info.AddValue("StatusCode", StatusCode, typeof(HttpStatusCode));
     }
 
     /// <summary>

@@ -226,7 +226,8 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 
 		/// <summary>
 		/// Queues whose name contains a backslash (connections to another server) are skipped and
-		/// keep their current status. Any failure resets both values to Unknown.
+		/// keep their current status. A queue that opens is reachable; any failure resets both
+		/// values to Unknown.
 		/// </summary>
 		static void GetPrinterStatusInformation(string printerName, ref Status deviceOnline, ref Status deviceReachable)
 		{
@@ -234,13 +235,16 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 			{
 				if (!printerName.Contains(@"\"))
 				{
-					var printer = new PrintQueue(new PrintServer($"\\\\{Environment.MachineName}"), printerName, PrintSystemDesiredAccess.UsePrinter);
-					if (deviceOnline == Status.Unknown)
+					using (var server = new PrintServer($"\\\\{Environment.MachineName}"))
+					using (var printer = new PrintQueue(server, printerName, PrintSystemDesiredAccess.UsePrinter))
 					{
-						deviceOnline = printer.IsOffline ? Status.False : Status.True;
-					}
+						if (deviceOnline == Status.Unknown)
+						{
+							deviceOnline = printer.IsOffline ? Status.False : Status.True;
+						}
 
-					deviceReachable = Status.Unknown;
+						deviceReachable = Status.True;
+					}
 				}
 			}
 			catch

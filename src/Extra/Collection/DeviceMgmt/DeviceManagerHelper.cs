@@ -46,34 +46,39 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 				// Now allocate a buffer of the right size
 				var ptr = Marshal.AllocHGlobal((int)bytesNeeded);
 
-				// Call the function again, this time it will succeed
-				success = NativeMethods.EnumPorts(null, 2, ptr, bytesNeeded, ref bytesNeeded, ref count);
-				lastError = Marshal.GetLastWin32Error();
-
-				if (!success)
+				try
 				{
-					throw new Win32Exception(lastError);
-				}
+					// Call the function again, this time it will succeed
+					success = NativeMethods.EnumPorts(null, 2, ptr, bytesNeeded, ref bytesNeeded, ref count);
+					lastError = Marshal.GetLastWin32Error();
 
-				// Walk the array and extract the structures
-				IntPtr p = ptr;
-				IList<PORT_INFO_2> printerPorts = new List<PORT_INFO_2>();
-				// Each PORT_INFO_2 sits back to back in the buffer; the strings they point to live
-				// later in the same buffer, so the structures must be read before it is freed.
-				for (int i = 0; i < count; i++)
-				{
-					var singlePort = (PORT_INFO_2)Marshal.PtrToStructure(p, typeof(PORT_INFO_2));
-					if (!StdPorts.Any(x => singlePort.pPortName.ToLower().StartsWith(x.ToLower())))
+					if (!success)
 					{
-						printerPorts.Add(singlePort);
+						throw new Win32Exception(lastError);
 					}
-					p = (IntPtr)((long)p + Marshal.SizeOf(typeof(PORT_INFO_2)));
+
+					// Walk the array and extract the structures
+					IntPtr p = ptr;
+					IList<PORT_INFO_2> printerPorts = new List<PORT_INFO_2>();
+					// Each PORT_INFO_2 sits back to back in the buffer; the strings they point to live
+					// later in the same buffer, so the structures must be read before it is freed.
+					for (int i = 0; i < count; i++)
+					{
+						var singlePort = (PORT_INFO_2)Marshal.PtrToStructure(p, typeof(PORT_INFO_2));
+						if (!StdPorts.Any(x => singlePort.pPortName.ToLower().StartsWith(x.ToLower())))
+						{
+							printerPorts.Add(singlePort);
+						}
+						p = (IntPtr)((long)p + Marshal.SizeOf(typeof(PORT_INFO_2)));
+					}
+
+					return printerPorts;
 				}
-
-				// Free the memory
-				Marshal.FreeHGlobal(ptr);
-
-				return printerPorts;
+				finally
+				{
+					// Free the memory, also when the call or the marshalling throws
+					Marshal.FreeHGlobal(ptr);
+				}
 			}
 			catch (Exception ex)
 			{

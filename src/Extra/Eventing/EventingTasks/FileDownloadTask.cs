@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.RegularExpressions;
 
 namespace IXVEVO.PdsmqOldManaged.Extra.Eventing.EventingTasks
@@ -50,9 +51,8 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Eventing.EventingTasks
         {
             Dictionary.Add("download_name", downloadName);
             Dictionary.Add("download_url", downloadUrl);
-            // Uses the current culture, so 1.5 is written as "1,5" under a comma-decimal locale,
-            // unlike the invariant formatting used for page counts.
-            Dictionary.Add("download_size", downloadSize.ToString());
+            // Invariant, like the page counts, so 1.5 is written as "1.5" under any locale.
+            Dictionary.Add("download_size", downloadSize.ToString(CultureInfo.InvariantCulture));
             Dictionary.Add("schema", SchemaNameAndVersion);
         }
     }

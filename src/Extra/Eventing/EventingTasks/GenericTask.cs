@@ -18,11 +18,11 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Eventing.EventingTasks
         private const string SchemaNameAndVersion = "app_event_task_generic/1.0.0";
 
         /// <summary>
-        /// The dot before the minor version is unescaped and matches any character, so "18x1"
-        /// passes as well as "18.1". Only lowercase letters are accepted in the name segments.
+        /// The version is two numbers joined by a dot, such as "18.1". Only lowercase letters are
+        /// accepted in the name segments.
         /// </summary>
         private static readonly Regex RgxValidMoniker = new Regex(
-            "^x-[a-z]+_[a-z]+_task_[a-z]+(_[a-z]+)?/[0-9]+.[0-9]+$",
+            "^x-[a-z]+_[a-z]+_task_[a-z]+(_[a-z]+)?/[0-9]+\\.[0-9]+$",
             RegexOpts);
 
         public GenericTaskDetails(GenericTaskDetails other) : base(other) { }

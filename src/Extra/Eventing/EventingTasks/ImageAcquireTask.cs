@@ -52,10 +52,9 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Eventing.EventingTasks
             int numPages)
         {
             Dictionary.Add("image_acquire_itemtype", itemType.ToSchemaString());
-            // This uses the current culture with one decimal place, so 12.34 becomes "12.3", or
-            // "12,3" under a comma-decimal culture. The integer pages below use the invariant
-            // culture instead.
-            Dictionary.Add("image_acquire_megapixels", megapixels.ToString("0.0"));
+            // One decimal place in the invariant culture, like the pages below, so 12.34 becomes
+            // "12.3" under any locale.
+            Dictionary.Add("image_acquire_megapixels", megapixels.ToString("0.0", CultureInfo.InvariantCulture));
             Dictionary.Add("image_acquire_mimetype", mimeType.ToSchemaString());
             Dictionary.Add("image_acquire_pages", numPages.ToString(CultureInfo.InvariantCulture));
             Dictionary.Add("image_acquire_source", source.ToSchemaString());
