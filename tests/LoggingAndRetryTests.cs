@@ -43,13 +43,13 @@ namespace IXVEVO.Pdsmq.Tests
             AppDomain.CurrentDomain.SetData("result", Settings.GetInstanceAsync().Result != null);
 
         [Fact]
-        public void Logger_FirstUsedWhileTheSettingsLoad_DoesNotHang()
+        public async Task Logger_FirstUsedWhileTheSettingsLoad_DoesNotHang()
         {
             // Reading the settings first logs the settings path, which starts the Logger, which
             // reads the settings too.
             var read = Task.Run(() => ApiTests.InNewDomain(ReadSettingsFirst));
-            Assert.True(read.Wait(TimeSpan.FromSeconds(30)));
-            Assert.Equal(true, read.Result);
+            Assert.Same(read, await Task.WhenAny(read, Task.Delay(TimeSpan.FromSeconds(30))));
+            Assert.Equal(true, await read);
         }
 
         [Fact]
