@@ -12,6 +12,8 @@ namespace IXVEVO.Pdsmq.Tests
 {
     public class LoggingAndRetryTests
     {
+        private static readonly string LogFolder = Path.Combine(Path.GetTempPath(), @"IXVEVO\PDSMQ");
+
         [Fact]
         public void Logger_ConfiguredFromFactorySettings_WritesErrorsToItsFilesAndDropsDebug()
         {
@@ -22,9 +24,8 @@ namespace IXVEVO.Pdsmq.Tests
             Logger.Flush();
 
             // The factory settings say Log=on, LogLevel=error.
-            var folder = Path.Combine(Path.GetTempPath(), @"IXVEVO\PDSMQ");
-            Assert.Contains("error " + token, File.ReadAllText(Path.Combine(folder, "Pdsmq.Error.txt")));
-            Assert.DoesNotContain("debug " + token, File.ReadAllText(Path.Combine(folder, "Pdsmq.Log.txt")));
+            Assert.Contains("error " + token, File.ReadAllText(Path.Combine(LogFolder, "Pdsmq.Error.txt")));
+            Assert.DoesNotContain("debug " + token, File.ReadAllText(Path.Combine(LogFolder, "Pdsmq.Log.txt")));
         }
 
         [Fact]
@@ -36,7 +37,7 @@ namespace IXVEVO.Pdsmq.Tests
             var token = Guid.NewGuid().ToString();
             new FileListener("other").OnLogMessage(SeverityLevel.Error, 1, "listener " + token);
 
-            Assert.Contains("listener " + token, File.ReadAllText(Path.Combine(Path.GetTempPath(), @"IXVEVO\PDSMQ", "Pdsmq.Error.txt")));
+            Assert.Contains("listener " + token, File.ReadAllText(Path.Combine(LogFolder, "Pdsmq.Error.txt")));
         }
 
         private static void ReadSettingsFirst() =>

@@ -100,19 +100,12 @@ namespace IXVEVO.PdsmqOldManaged.Core.Serialization
             using (Log.DebugMethod($"manageSessionId={manageSessionId}"))
             {
                 CollisionOption = KeyCollisionOption.FailIfExists;
-                // Setting true here refreshes the session; setting false matches the default and
-                // changes nothing.
+                // Setting true here assigns the id and refreshes the session; setting false matches
+                // the default and changes nothing.
                 ManageSessionId = manageSessionId;  // Note: We do this *after* setting the CollisionOption
                 // Resets to Initialized after the setter may have moved it to Started, so the
                 // first Serialize raises Started again.
                 _sessionState = SessionState.Initialized;
-
-                if (manageSessionId)
-                {
-                    // The id is assigned here rather than by the refresh, which only writes a new
-                    // id on expiry or a forced refresh.
-                    _commonKvps[SessionIdKey] = Guid.NewGuid().ToString();
-                }
             }
         }
 
