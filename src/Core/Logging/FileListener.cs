@@ -42,7 +42,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.Logging
         /// Log file directory: "%TEMP%\\IXVEVO\\PDSMQ"
         /// Rooted full filepaths are preferable to relative pathnames.
         /// </summary>
-        private static readonly string LogFolder = Path.Combine(Path.GetTempPath(), @"IXVEVO\PDSMQ");   // Typ. "%TEMP%".
+        private static readonly string LogFolder = Path.Combine(Path.GetTempPath(), LogSubfolder);   // Typ. "%TEMP%".
 
         /// <summary>
         /// Timeout Waiting for LogGate Mutex (msec. 1.0 sec).

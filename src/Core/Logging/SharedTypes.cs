@@ -272,7 +272,7 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Tracking
         /// The timeout is in milliseconds; the default of 10000 allows ten seconds, and the bool
         /// result reports whether flushing completed.
         /// </summary>
-        System.Threading.Tasks.Task<bool> FlushAsync(int timeoutMsec = 10000, System.Threading.CancellationToken cancellationToken = default);
+        System.Threading.Tasks.Task<bool> FlushAsync(int timeoutMsec = IXVEVO.PdsmqOldManaged.Core.Client.AbstractClient.DefaultFlushTimeoutMsec, System.Threading.CancellationToken cancellationToken = default);
         /// <summary>
         /// Opt-in is read and written asynchronously, so callers must await it before relying on
         /// IsTrackingEnabled.
@@ -284,7 +284,7 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Tracking
         /// <summary>
         /// Takes the same millisecond timeout and default as FlushAsync.
         /// </summary>
-        System.Threading.Tasks.Task ShutdownAsync(int timeoutMsec = 10000, System.Threading.CancellationToken cancellationToken = default);
+        System.Threading.Tasks.Task ShutdownAsync(int timeoutMsec = IXVEVO.PdsmqOldManaged.Core.Client.AbstractClient.DefaultFlushTimeoutMsec, System.Threading.CancellationToken cancellationToken = default);
         /// <summary>
         /// Both overloads accept nativeVersion; here it is the last optional parameter, while the
         /// other overload takes it as the second positional argument, so check which overload a

@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using IXVEVO.PdsmqManaged.Extra.Collection;
+using IXVEVO.PdsmqOldManaged.Core.Client;
 using IXVEVO.PdsmqOldManaged.Core.Logging;
 using IXVEVO.PdsmqOldManaged.Core.RestApi;
 using IXVEVO.PdsmqOldManaged.Core.Utils;
@@ -1122,7 +1123,7 @@ namespace IXVEVO.Pdsmq
         ///     Flushes any pending tracking data, waiting at most the given timeout.
         /// </summary>
         /// <param name="timeoutMsec">The maximum time to wait, in milliseconds</param>
-        public static async Task FlushAsync(int timeoutMsec = 10000)
+        public static async Task FlushAsync(int timeoutMsec = AbstractClient.DefaultFlushTimeoutMsec)
         {
             // Every public method catches all exceptions and only logs them. A tracking failure
             // never reaches the host app, and callers get no error signal.
@@ -1137,7 +1138,7 @@ namespace IXVEVO.Pdsmq
                         // so the flush still runs instead of being skipped.
                         ReportValidationErr(String.Format("invalid timeoutMsec arg: {0}", timeoutMsec));
                         // The default matches the parameter's own default of 10000 ms.
-                        timeoutMsec = 10000;
+                        timeoutMsec = AbstractClient.DefaultFlushTimeoutMsec;
                     }
                     // Do the work
                     await AutoTracker.Instance.FlushAsync(timeoutMsec);
@@ -1273,7 +1274,7 @@ namespace IXVEVO.Pdsmq
         /// <summary>
         ///     Releases all timer and other resources before unloading.
         /// </summary>
-        public static async Task ShutdownAsync(int timeoutMsec = 10000)
+        public static async Task ShutdownAsync(int timeoutMsec = AbstractClient.DefaultFlushTimeoutMsec)
         {
             try
             {
@@ -1286,7 +1287,7 @@ namespace IXVEVO.Pdsmq
                         // shutdown still goes ahead.
                         ReportValidationErr(String.Format("invalid timeoutMsec arg: {0}", timeoutMsec));
                         // The default matches the parameter's own default of 10000 ms.
-                        timeoutMsec = 10000;
+                        timeoutMsec = AbstractClient.DefaultFlushTimeoutMsec;
                     }
                     // Do the work
                     await AutoTracker.Instance.ShutdownAsync(timeoutMsec);
@@ -1493,7 +1494,7 @@ namespace IXVEVO.Pdsmq
                         await AutoTracker.Instance.PostDataAsync(deviceUsageData, "dev_detail_ledm");
                         // Unlike other tracking calls, this one forces a flush with a fixed 10000
                         // ms limit after posting, so the call can take up to that long.
-                        await AutoTracker.Instance.FlushAsync(10000);
+                        await AutoTracker.Instance.FlushAsync(AbstractClient.DefaultFlushTimeoutMsec);
                     }
                 }
             }

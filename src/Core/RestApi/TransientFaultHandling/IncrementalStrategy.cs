@@ -65,7 +65,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.TransientFaultHandling
         /// and retryIncrement=DefaultRetryIncrement.
         /// </summary>
         public IncrementalStrategy() :
-            this(10, DefaultRetryInterval, DefaultRetryIncrement)
+            this(DefaultClientRetryCount, DefaultRetryInterval, DefaultRetryIncrement)
         {
         }
 
