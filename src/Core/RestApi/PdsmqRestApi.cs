@@ -95,7 +95,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi
                 // case.
                 _httpClient = MockBaseUrl.Equals(baseUrl) ?
                     new HttpClientMock(baseUrl, authToken, userAgent.ToString(), new HttpRetryPolicy(new HttpTransientErrorClassifier(), new FixedIntervalStrategy(1, TimeSpan.FromMilliseconds(100)))) :
-                    (IHttpClient) new HttpClient(baseUrl, authToken, userAgent.ToString(), retryPolicy);
+                    new HttpClient(baseUrl, authToken, userAgent.ToString(), retryPolicy);
             }
         }
 
@@ -151,8 +151,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi
                     }
                 }
 
-                var returnValue = JsonConvert.DeserializeObject<BindResponse>(response.ResponseData);
-                return returnValue;
+                return JsonConvert.DeserializeObject<BindResponse>(response.ResponseData);
             }
         }
 
@@ -205,8 +204,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi
                     }
                 }
 
-                var returnValue = JsonConvert.DeserializeObject<ProjectResponse>(response.ResponseData);
-                return returnValue;
+                return JsonConvert.DeserializeObject<ProjectResponse>(response.ResponseData);
             }
         }
 
@@ -227,12 +225,12 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi
                 // why blank ids are rejected above with a not-found exception instead of being
                 // sent.
                 var endpoint = new Uri($"/projects/{Uri.EscapeUriString(projectId)}/queues", UriKind.Relative);
-                var createProjectRequest = JsonConvert.SerializeObject(new CreateQueueRequest {QueueName = queueName});
+                var createQueueRequest = JsonConvert.SerializeObject(new CreateQueueRequest {QueueName = queueName});
                 IHttpResponse response;
                 try
                 {
                     response = await RetryPolicy.ExecuteAsync(
-                        () => _httpClient.PostAsync(endpoint, createProjectRequest, cancellationToken: cancellationToken),
+                        () => _httpClient.PostAsync(endpoint, createQueueRequest, cancellationToken: cancellationToken),
                         cancellationToken);
                 }
                 catch (ServerErrorException e)
@@ -254,8 +252,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi
                     }
                 }
 
-                var returnValue = JsonConvert.DeserializeObject<QueueResponse>(response.ResponseData);
-                return returnValue;
+                return JsonConvert.DeserializeObject<QueueResponse>(response.ResponseData);
             }
         }
 
@@ -397,8 +394,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi
                     }
                 }
 
-                var returnValue = JsonConvert.DeserializeObject<GetMessageByIdResponse>(response.ResponseData);
-                return returnValue;
+                return JsonConvert.DeserializeObject<GetMessageByIdResponse>(response.ResponseData);
             }
         }
 
@@ -428,8 +424,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi
                 }
 
                 // A successful response is deserialized as a JSON array of projects.
-                var returnValue = JsonConvert.DeserializeObject<ProjectResponse[]>(response.ResponseData);
-                return returnValue;
+                return JsonConvert.DeserializeObject<ProjectResponse[]>(response.ResponseData);
             }
         }
 
@@ -478,8 +473,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi
                     }
                 }
 
-                var returnValue = JsonConvert.DeserializeObject<QueueResponse>(response.ResponseData);
-                return returnValue;
+                return JsonConvert.DeserializeObject<QueueResponse>(response.ResponseData);
             }
         }
 
@@ -517,8 +511,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi
                     }
                 }
 
-                var returnValue = JsonConvert.DeserializeObject<QueueResponse[]>(response.ResponseData);
-                return returnValue;
+                return JsonConvert.DeserializeObject<QueueResponse[]>(response.ResponseData);
             }
         }
 
@@ -531,13 +524,13 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi
             EncodingScheme encodingScheme = EncodingScheme.Base64,
             CancellationToken cancellationToken = default(CancellationToken))
         {
-            IList<Message> messagesAsString;
+            IList<Message> wrappedMessages;
             try
             {
                 // Message's constructor signals a null or unusable element with
                 // ArgumentNullException. That is rethrown as ArgumentException on messages. A null
                 // list passes through as null and is rejected by the overload it calls.
-                messagesAsString = (messages == null) ?  
+                wrappedMessages = (messages == null) ?  
                      null :
                      messages.Select(message => new Message(message, null)).ToList();
             }
@@ -550,7 +543,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi
             // event raising.
             return PostMessagesAsync(projectId,
                                      queueName,
-                                     messagesAsString,
+                                     wrappedMessages,
                                      headers,
                                      messageFormat,
                                      encodingScheme,
@@ -603,7 +596,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi
                 var nMessages = messages.Count;
                 // The array is sized to the message count so that Bodies[i] lines up with
                 // messages[i]. Server ids are later matched by the same index.
-                var messageBody = new MessageBodies{Bodies = new MessageBody[nMessages]};
+                var messageBodies = new MessageBodies{Bodies = new MessageBody[nMessages]};
                 for (int i = 0; i < nMessages; i++)
                 {
                     // Message content goes only into the data log built here. The per-message
@@ -624,24 +617,24 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi
                     // Each body has the form "=?media_type:" + media type + optional encoding
                     // subtype + "?=" + payload. The subtype is added only when an encoding is
                     // applied.
-                    messageBody.Bodies[i] = new MessageBody {Body = "=?media_type:" + messageFormat.ToMediaType()};
+                    messageBodies.Bodies[i] = new MessageBody {Body = "=?media_type:" + messageFormat.ToMediaType()};
                     // A file-based base URL forces EncodingScheme.None for this and every later
                     // body. It also makes the success path mark messages Sent with "unknown"
                     // instead of server ids.
                     if (_httpClient.BaseUrl.IsFile)
                         encodingScheme = EncodingScheme.None;
                     if (encodingScheme != EncodingScheme.None)
-                        messageBody.Bodies[i].Body += encodingScheme.ToMediaSubtype();
-                    messageBody.Bodies[i].Body += "?=";
+                        messageBodies.Bodies[i].Body += encodingScheme.ToMediaSubtype();
+                    messageBodies.Bodies[i].Body += "?=";
                     // Without encoding, the Message object itself is appended, so its string
                     // conversion is what gets sent. The encoded branch uses Content.
                     if (encodingScheme == EncodingScheme.None)
-                        messageBody.Bodies[i].Body += message; 
+                        messageBodies.Bodies[i].Body += message; 
                     else
-                        messageBody.Bodies[i].Body += MessageEncoder.EncodeMessage(encodingScheme, message.Content); 
+                        messageBodies.Bodies[i].Body += MessageEncoder.EncodeMessage(encodingScheme, message.Content); 
                 }
 
-                var body = JsonConvert.SerializeObject(messageBody);
+                var body = JsonConvert.SerializeObject(messageBodies);
                 PostMessagesResponse returnValue = null;
                 var failureReason = Unknown;
 

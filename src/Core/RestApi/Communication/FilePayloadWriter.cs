@@ -30,10 +30,10 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Communication
 
         public void WriteToFile(Uri url, string header, string body)
         {
-            var fullPath = GetPayloadFile();
+            var fileName = GetPayloadFile();
             // If the mutex is not obtained within one second, the request is silently dropped from
             // the file; ReleaseMutex in the finally is reached only when WaitOne succeeded.
-            if (fullPath == null || !PayloadFileMutex.WaitOne(WriteTimeoutMsec))
+            if (fileName == null || !PayloadFileMutex.WaitOne(WriteTimeoutMsec))
             {
                 return;
             }
@@ -43,7 +43,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Communication
                 // as a single line instead.
                 var headerList = BreakHeaderIntoStrings(header);
                 var bodyList = GetBodyList(body);
-                using (var sw = File.AppendText(fullPath))
+                using (var sw = File.AppendText(fileName))
                 {
                     sw.Write(url + Environment.NewLine);
                     if (headerList != null)
@@ -95,20 +95,20 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Communication
             {
                 // The body is expected to be an object with exactly one property whose value is an
                 // array; any other shape returns null.
-                var myJObj = JsonConvert.DeserializeObject<Dictionary<string, JArray>>(body);
-                if (myJObj != null && myJObj.Count == 1)
+                var bodyObject = JsonConvert.DeserializeObject<Dictionary<string, JArray>>(body);
+                if (bodyObject != null && bodyObject.Count == 1)
                 {
-                    var keys = myJObj.Keys;
-                    JArray myRecords = null;
+                    var keys = bodyObject.Keys;
+                    JArray messageArray = null;
                     List<string> list = new List<string>();
                     // With exactly one key, this loop just picks up that single array.
-                    foreach (var rowParserError in keys)
+                    foreach (var key in keys)
                     {
-                        myRecords = myJObj[rowParserError];
+                        messageArray = bodyObject[key];
                     }
-                    foreach (JObject category in myRecords.Children<JObject>())
+                    foreach (JObject item in messageArray.Children<JObject>())
                     {
-                        foreach (JProperty property in category.Properties())
+                        foreach (JProperty property in item.Properties())
                         {
                             // Each property value in the array is a string that wraps JSON; only
                             // the part between the second opening brace and the second-to-last
@@ -200,16 +200,16 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Communication
 
         private static string RemoveNonJsonItems(string val)
         {
-            int firstIndex = val.IndexOf('{');
+            int index = val.IndexOf('{');
             // Drops everything up to and including the first opening brace. For example
             // "x{a{b}c}y" becomes "a{b}c}y", then "{b}c}y", then "{b}c", then "{b}".
-            val = val.Remove(0, (firstIndex+1));
-            firstIndex = val.IndexOf('{');
-            val = val.Remove(0, firstIndex);
-            firstIndex = val.LastIndexOf('}');
-            val = val.Remove(firstIndex);
-            firstIndex = val.LastIndexOf('}');
-            val = val.Remove(firstIndex+1);
+            val = val.Remove(0, (index+1));
+            index = val.IndexOf('{');
+            val = val.Remove(0, index);
+            index = val.LastIndexOf('}');
+            val = val.Remove(index);
+            index = val.LastIndexOf('}');
+            val = val.Remove(index+1);
             return val;
         }
     }

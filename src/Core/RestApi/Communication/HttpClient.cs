@@ -109,11 +109,11 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Communication
 					Log.Error(ae);
 					// When the declared charset is not supported, the raw bytes are logged one per
 					// char, as Latin-1, before the original exception is rethrown.
-					var cbytes = await responseMessage.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+					var contentBytes = await responseMessage.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
 					var errString = "";
-					foreach (var b in cbytes)
+					foreach (var b in contentBytes)
 					{
-                        errString += ((char)b).ToString();
+                        errString += (char)b;
 					}
                     Log.Error(errString);
                     throw;
@@ -124,17 +124,17 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Communication
 				// sniff the result body to check if it's a server error json
 				var match = ServerErrorJsonRegex.Match(result);
 
-				int values;
+				int errorNumber;
 				// An error code the ServerError enum does not define is not mapped here and falls
 				// through to the status-code check, so a recognised server error body wins even on
 				// a 2xx status.
 				if (match.Success &&
-					Int32.TryParse(match.Groups["errorNum"].Value, out values) &&
-					Enum.IsDefined(typeof(ServerError), values))
+					Int32.TryParse(match.Groups["errorNum"].Value, out errorNumber) &&
+					Enum.IsDefined(typeof(ServerError), errorNumber))
 				{
 					// server returned an error message, throw the appropriate exception
 					throw new ServerErrorException(
-						(ServerError)values,
+						(ServerError)errorNumber,
 						match.Groups["description"].Value,
 						new HttpRequestExceptionWithStatus(
 							responseMessage.StatusCode,
@@ -164,8 +164,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Communication
 			var memoryStream = new MemoryStream();
 			using (var gZipStream = new GZipStream(memoryStream, CompressionMode.Compress))
 			{
-				var encoding = Encoding.UTF8;
-				var outBytes = encoding.GetBytes(body);
+				var outBytes = Encoding.UTF8.GetBytes(body);
 				gZipStream.Write(outBytes, 0, outBytes.Length);
 			}
 
@@ -179,7 +178,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Communication
 			};
 		}
 
-		private System.Net.Http.HttpClient MakeRequestObj(IEnumerable<KeyValuePair<string, string>> headers)
+		private System.Net.Http.HttpClient CreateHttpClient(IEnumerable<KeyValuePair<string, string>> headers)
 		{
 			var handler = new HttpClientHandler();
 			// Replies compressed with gzip or deflate are decompressed transparently where the
@@ -189,16 +188,16 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Communication
 				handler.AutomaticDecompression = System.Net.DecompressionMethods.GZip | System.Net.DecompressionMethods.Deflate;
 			}
 
-			var requestObj = new System.Net.Http.HttpClient(handler);
+			var client = new System.Net.Http.HttpClient(handler);
 
-			requestObj.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-			requestObj.DefaultRequestHeaders.Add("Authorization", "Bearer " + AuthToken);
+			client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+			client.DefaultRequestHeaders.Add("Authorization", "Bearer " + AuthToken);
 			// A zero timeout keeps the HttpClient default instead of setting an immediate timeout.
 			if (RetryPolicy.TimeoutMsec != 0)
 			{
-				requestObj.Timeout = TimeSpan.FromMilliseconds(RetryPolicy.TimeoutMsec);
+				client.Timeout = TimeSpan.FromMilliseconds(RetryPolicy.TimeoutMsec);
 			}
-			requestObj.DefaultRequestHeaders.Add("User-Agent", UserAgent);
+			client.DefaultRequestHeaders.Add("User-Agent", UserAgent);
 
 			if (headers != null)
 			{
@@ -208,7 +207,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Communication
 					{
 						// A header that HttpClient rejects is logged and skipped rather than
 						// failing the whole request.
-						requestObj.DefaultRequestHeaders.Add(h.Key, h.Value);
+						client.DefaultRequestHeaders.Add(h.Key, h.Value);
 					}
 					catch (Exception ex)
 					{
@@ -221,13 +220,13 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Communication
 					}
 				}
 			}
-			return requestObj;
+			return client;
 		}
 
 		private async Task<IHttpResponse> RequestAsync(string method, Uri endpoint, IDictionary<string, string> headers, string body, System.Threading.CancellationToken cancellationToken)
 		{
 			// A new client and handler are built for every request and disposed with it.
-			using (var request = MakeRequestObj(headers))
+			using (var client = CreateHttpClient(headers))
 			{
 				// make an absolute request uri if needed: the endpoint goes below the base URL's path
 				if (!String.IsNullOrEmpty(BaseUrl.AbsolutePath) && BaseUrl.AbsolutePath != "/")
@@ -239,7 +238,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Communication
 				var logString = String.Format(" -->HTTP {0}: {1}", method, requestUrl);
 				// The Authorization value is masked in the log; caller headers are already in
 				// DefaultRequestHeaders and are appended a second time.
-				logString = request.DefaultRequestHeaders.Aggregate(logString, (current, h) => current + String.Format(" {{{0}={1}}}", h.Key,
+				logString = client.DefaultRequestHeaders.Aggregate(logString, (current, h) => current + String.Format(" {{{0}={1}}}", h.Key,
 					String.Equals(h.Key, "Authorization", StringComparison.OrdinalIgnoreCase) ? "***" : String.Join(",", h.Value)));
 
 				if ((headers != null) && (headers.Count > 0))
@@ -253,33 +252,33 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Communication
                 // skipped.
                 if (BaseUrl.IsFile)
                 {
-                    var fpw = new FilePayloadWriter(BaseUrl);
+                    var payloadWriter = new FilePayloadWriter(BaseUrl);
                     var reqHeader = "";
                     // Here the Authorization header is not masked, so the bearer token is written
                     // to the file.
-                    reqHeader = request.DefaultRequestHeaders.Aggregate(reqHeader, (current, h) => current + String.Format(" {{{0}={1}}}", h.Key, String.Join(",", h.Value)));
+                    reqHeader = client.DefaultRequestHeaders.Aggregate(reqHeader, (current, h) => current + String.Format(" {{{0}={1}}}", h.Key, String.Join(",", h.Value)));
                     if (headers != null && (headers.Count > 0))
                     {
                         reqHeader = headers.Aggregate(reqHeader, (current, h) => current + String.Format(" {{{0}={1}}}", h.Key, h.Value));
                     }
-                    fpw.WriteToFile(requestUrl, reqHeader ,body); 
+                    payloadWriter.WriteToFile(requestUrl, reqHeader ,body); 
                     response = new HttpResponseMessage(System.Net.HttpStatusCode.Created);
                     response.Content = new StringContent("{\"Response\":\"OK\"}");
                 } else {
                     switch (method.ToUpperInvariant())
                     {
                         case "DELETE":
-                            response = await request.DeleteAsync(requestUrl, cancellationToken).ConfigureAwait(false);
+                            response = await client.DeleteAsync(requestUrl, cancellationToken).ConfigureAwait(false);
                             break;
                         case "GET":
-                            response = await request.GetAsync(requestUrl, cancellationToken).ConfigureAwait(false);
+                            response = await client.GetAsync(requestUrl, cancellationToken).ConfigureAwait(false);
                             break;
                         case "POST":
                             // POST and PUT bodies are always sent gzip-compressed as JSON.
-                            response = await request.PostAsync(requestUrl, GZipCompressToByteArrayContent(body), cancellationToken).ConfigureAwait(false);
+                            response = await client.PostAsync(requestUrl, GZipCompressToByteArrayContent(body), cancellationToken).ConfigureAwait(false);
                             break;
                         case "PUT":
-                            response = await request.PutAsync(requestUrl, GZipCompressToByteArrayContent(body), cancellationToken).ConfigureAwait(false);
+                            response = await client.PutAsync(requestUrl, GZipCompressToByteArrayContent(body), cancellationToken).ConfigureAwait(false);
                             break;
                         default:
                             throw new NotSupportedException(String.Format("Method '{0}' is not supported.", method));

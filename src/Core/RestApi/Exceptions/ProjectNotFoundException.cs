@@ -37,7 +37,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Exceptions
 
         public override string ToString()
         {
-            return $"{{ProjectNotFoundException: ProjectId={ProjectId}, {base.ToString()}}}"; ;
+            return $"{{ProjectNotFoundException: ProjectId={ProjectId}, {base.ToString()}}}";
         }
     }
 }

@@ -46,7 +46,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.Exceptions
 
         public override string ToString()
         {
-            return $"{{QueueNotFoundException: ProjectId={ProjectId}, QueueName={QueueName}, {base.ToString()}}}"; ;
+            return $"{{QueueNotFoundException: ProjectId={ProjectId}, QueueName={QueueName}, {base.ToString()}}}";
         }
     }
 }

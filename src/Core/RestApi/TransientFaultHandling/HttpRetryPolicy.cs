@@ -151,7 +151,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.TransientFaultHandling
       ThrowIf.ParamNull(action, nameof(action));
 
       // Adapts the action to the generic overload. The null result is discarded.
-      this.ExecuteAction<Object>(
+      ExecuteAction<object>(
         () =>
           {
             action();
@@ -179,9 +179,8 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.TransientFaultHandling
         {
           return func();
         }
-        catch (Exception ex)
+        catch (Exception lastError)
         {
-          var lastError = ex;
           TimeSpan delay;
           // The classifier runs first, so a non-transient error is rethrown without asking the
           // strategy. The post-increment passes the zero-based count (0 on the first failure) and

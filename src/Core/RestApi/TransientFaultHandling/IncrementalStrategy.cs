@@ -37,7 +37,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.TransientFaultHandling
         {
             // The debug scope logs every argument on entry, so all three constructors are covered,
             // and it is disposed when the constructor finishes or throws.
-            using (var method = Log.DebugMethod($"name={name}, retryCount={retryCount}, initialInterval={initialInterval}, increment={increment}, firstFastRetry={firstFastRetry}"))
+            using (Log.DebugMethod($"name={name}, retryCount={retryCount}, initialInterval={initialInterval}, increment={increment}, firstFastRetry={firstFastRetry}"))
             {
                 // Runs the same pre-deserialization hook that a deserialized instance runs, so
                 // both ways of creating an instance start alike. The hook only logs the call.
@@ -134,7 +134,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.TransientFaultHandling
         [OnDeserialized]
         private void OnDeserialized(StreamingContext context)
         {
-            using (var method = Log.DebugMethod($"context={context}"))
+            using (Log.DebugMethod($"context={context}"))
             {
                 // DataContractSerializer does not run constructors, so the constructor's range
                 // checks are repeated here for deserialized data.
@@ -151,7 +151,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.RestApi.TransientFaultHandling
         [OnDeserializing]
         private void OnDeserializing(StreamingContext context)
         {
-            using (var method = Log.DebugMethod($"context={context}"))
+            using (Log.DebugMethod($"context={context}"))
             {
             }
         }

@@ -4,7 +4,7 @@ using System;
 namespace IXVEVO.PdsmqOldManaged.Core.RestApi.TransientFaultHandling
 {
     /// <summary>
-    /// Arguments for the <see cref="HttpRetryStrategy.Retrying"/> event.
+    /// Arguments for the <see cref="HttpRetryPolicy.Retrying"/> event.
     /// </summary>
     public sealed class RetryingEventArgs : EventArgs
     {
