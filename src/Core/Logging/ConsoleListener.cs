@@ -70,7 +70,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.Logging
             string srcFilePath = null, int srcLineNo = 0)
         {
             // Is the message's severity too verbose for the current threshold?
-            if ((int)severity > (int)Logger.Verbosity) return;
+            if (severity > Logger.Verbosity) return;
 
             #region LOGMSG_FORMAT
             // Log Message Format: {date} {severity-level} {thread-id} {text}

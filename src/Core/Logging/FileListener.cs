@@ -102,7 +102,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.Logging
             string srcFilePath = null, int srcLineNo = 0)
         {
             // Is the message's severity too verbose for the current threshold?
-            if ((int)severity > (int)Logger.Verbosity) return;
+            if (severity > Logger.Verbosity) return;
 
             #region LOGMSG_FORMAT
             // Log Message Format: {date} {severity-level} {thread-id} {text}
@@ -117,16 +117,16 @@ namespace IXVEVO.PdsmqOldManaged.Core.Logging
 
             // Stays empty unless both the path and a nonzero line number are given, so it adds
             // nothing to the line.
-            string className_Mname_SrcFilePath_Num = string.Empty;
+            string srcLocation = string.Empty;
             if (!string.IsNullOrWhiteSpace(srcFilePath) && srcLineNo != 0)
             {
                 // "MyProgram.cs(123)"
-                className_Mname_SrcFilePath_Num = string.Format("{0}({1})", srcFilePath, srcLineNo);
+                srcLocation = string.Format("{0}({1})", srcFilePath, srcLineNo);
             }
             // Unlike the console format there is no separator between the location and the text,
             // and no space between the padded severity and the thread id.
             string logMsg = string.Format("{0} {1,-8}{2,10} | {3}{4}",
-                logMsgDate, severity.ToString().ToUpperInvariant(), threadId, className_Mname_SrcFilePath_Num, text);
+                logMsgDate, severity.ToString().ToUpperInvariant(), threadId, srcLocation, text);
             //  E.G. 2014-10-10T09:55:01.663Z ERROR    10768 | Hello
             #endregion
 
@@ -240,8 +240,8 @@ namespace IXVEVO.PdsmqOldManaged.Core.Logging
 
             // A null path means the log folder or file could not be set up, and the message is
             // then dropped.
-            var segments = GetLogFile(severity);
-            if (segments != null)
+            var logFilePath = GetLogFile(severity);
+            if (logFilePath != null)
             {
                 //  This is expensive, yes, but it works.
                 if (_mutex.WaitOne(LogTimeoutMsec))
@@ -250,13 +250,13 @@ namespace IXVEVO.PdsmqOldManaged.Core.Logging
                     {
                         // The file is opened and closed for each message so no handle is held
                         // between writes and other processes can append under the same mutex.
-                        using (StreamWriter file = File.AppendText(segments))
+                        using (StreamWriter file = File.AppendText(logFilePath))
                         {
                             file.Write(msg + Environment.NewLine);
                         }
                         // The entry is written to the master file as well only when the target is
                         // a separate Error or Data file.
-                        if (segments != _masterLogFile)
+                        if (logFilePath != _masterLogFile)
                         {
                             //  (Mirror the entry to the master log..)
                             using (StreamWriter file = File.AppendText(_masterLogFile))

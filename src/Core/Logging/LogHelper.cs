@@ -364,13 +364,13 @@ namespace IXVEVO.PdsmqOldManaged.Core.Logging
                 // 12 characters, so each side gets (80 - 12) / 2 = 34 dashes and the line is 80
                 // long. An odd remainder gives 79. A message of 80 or more characters still gets
                 // one dash on each side.
-                var buffer1 = new string('-', Math.Max(1, (LineLength - startMessage.Length)/2));
+                var dashes = new string('-', Math.Max(1, (LineLength - startMessage.Length)/2));
 
                 // The clock starts only after the banner text is built, so the elapsed time covers
                 // the scope and the start banner write.
                 _timestamp = DateTime.Now;
                 Logger.Write(_severity,
-                    string.Format("{0}{1}{2}", buffer1, startMessage, buffer1));
+                    string.Format("{0}{1}{2}", dashes, startMessage, dashes));
             }
 
             public void Dispose()
@@ -381,10 +381,10 @@ namespace IXVEVO.PdsmqOldManaged.Core.Logging
                     _scopeName, elapsed, elapsed.TotalMilliseconds);
                 // This uses the same centring rule as the start banner. The end message is longer
                 // and holds the elapsed time, so its dash runs are usually shorter.
-                var buffer2 = new string('-', Math.Max(1, (LineLength - endMessage.Length)/2));
+                var dashes = new string('-', Math.Max(1, (LineLength - endMessage.Length)/2));
 
                 Logger.Write(_severity,
-                    string.Format("{0}{1}{2}", buffer2, endMessage, buffer2));
+                    string.Format("{0}{1}{2}", dashes, endMessage, dashes));
             }
         }
 

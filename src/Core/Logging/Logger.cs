@@ -133,15 +133,15 @@ namespace IXVEVO.PdsmqOldManaged.Core.Logging
         public static void Flush()
         {
             // A failing listener is reported and skipped, so the others are still flushed.
-            foreach (ILogListener el in Listeners)
+            foreach (ILogListener listener in Listeners)
             {
                 try
                 {
-                    el.Flush();
+                    listener.Flush();
                 }
                 catch (Exception ex)
                 {
-                    SDiag.Trace.WriteLine(string.Format("Exception calling Flush() on listener {0}:", el));
+                    SDiag.Trace.WriteLine(string.Format("Exception calling Flush() on listener {0}:", listener));
                     SDiag.Trace.WriteLine(ex);
                     if (SDiag.Debugger.IsAttached) SDiag.Debugger.Break();
                 }
@@ -167,23 +167,23 @@ namespace IXVEVO.PdsmqOldManaged.Core.Logging
 
             // Is the log level specified in the file too verbose for the message part?  
             // Logging of generic informational messages may be suppressed for efficiency.
-            if ((int)severity > (int)Logger.Verbosity && severity != SeverityLevel.Error) return;
+            if (severity > Logger.Verbosity && severity != SeverityLevel.Error) return;
 
             #region SEND_TO_EXTENDED_LOG_LISTENERS
             // Each listener is isolated, so an exception in one is reported to trace and does not
             // stop delivery to the rest.
-            foreach (ILogListener el in Listeners)
+            foreach (ILogListener listener in Listeners)
             {
                 // Log to all registered ILogListeners...
                 try
                 {
                     // The thread id is taken here, on the calling thread, before any listener
                     // runs.
-                    el.OnLogMessage(severity, System.Environment.CurrentManagedThreadId, text, className, methodName, srcFilePath, srcLineNo);
+                    listener.OnLogMessage(severity, System.Environment.CurrentManagedThreadId, text, className, methodName, srcFilePath, srcLineNo);
                 }
                 catch (Exception ex)
                 {
-                    SDiag.Trace.WriteLine(string.Format("Exception writing log message: '{0}' via listener {1}:", text, el));
+                    SDiag.Trace.WriteLine(string.Format("Exception writing log message: '{0}' via listener {1}:", text, listener));
                     SDiag.Trace.WriteLine(ex);
                     if (SDiag.Debugger.IsAttached) SDiag.Debugger.Break();
                 }

@@ -226,8 +226,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.Serialization
                 var dictionaries = new IDictionary<string, object>[] {message, _commonKvps};
                 // FailIfExists is always used here: a message key equal to a common key, such as
                 // app_session_uuid, throws DuplicateKeyException.
-                var returnValue = OnSerialize(MergeDictionaries(dictionaries, KeyCollisionOption.FailIfExists));
-                return returnValue;
+                return OnSerialize(MergeDictionaries(dictionaries, KeyCollisionOption.FailIfExists));
             }
         }
 
@@ -242,8 +241,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.Serialization
                     RefreshSessionId();
                 }
                 var dictionaries = new IDictionary<string, object>[] { dictionary.Dictionary, _commonKvps };
-                var returnValue = OnSerialize(MergeDictionaries(dictionaries, KeyCollisionOption.FailIfExists));
-                return returnValue;
+                return OnSerialize(MergeDictionaries(dictionaries, KeyCollisionOption.FailIfExists));
             }
         }
 
@@ -269,9 +267,8 @@ namespace IXVEVO.PdsmqOldManaged.Core.Serialization
                 {
                     RefreshSessionId();
                 }
-                var dictionaries2 = new IDictionary<string, object>[] {message, _commonKvps};
-                var returnValue = OnSerialize(MergeDictionaries(dictionaries2, KeyCollisionOption.FailIfExists));
-                return returnValue;
+                var messageAndCommonKvps = new IDictionary<string, object>[] {message, _commonKvps};
+                return OnSerialize(MergeDictionaries(messageAndCommonKvps, KeyCollisionOption.FailIfExists));
             }
         }
 
