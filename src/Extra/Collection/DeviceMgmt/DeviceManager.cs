@@ -39,7 +39,7 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 		const string V3Driver = "3";
 		const string V4Driver = "4";
 		const string DeviceInfo = "DeviceInfo";
-		const string Guid = "GUID";
+		const string GuidKey = "GUID";
 		const string IniExtension = "*.ini";
 		const string UrnUuid = "urn:uuid:";
 
@@ -49,8 +49,8 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 		const string IsDefaultPrinter = "Default";
 		const string WorkOffline = "WorkOffline";
 
-		const string WsdPort = "WSD";
-		const string UsbPrinter = "USB";
+		const string WsdMonitorPrefix = "WSD";
+		const string UsbPortPrefix = "USB";
 		const string JalviRel = "IXVEVO";
 
 		/// <summary>
@@ -83,7 +83,7 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 		/// </summary>
 		public IList<Collection.IDevice> GetInstalledPrinters()
 		{
-			IList<Collection.IDevice> devicecollection = new List<Collection.IDevice>();
+			IList<Collection.IDevice> devices = new List<Collection.IDevice>();
 			try
 			{
 				var managementScope = new ManagementScope(ManagementPath.DefaultPath);
@@ -95,25 +95,17 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 					// CollectDeviceInfo returns null are dropped. The query is lazy, so exceptions
 					// surface in the foreach below.
 					var result = (from ManagementBaseObject mgmtBaseObject in searcher.Get()
-						select mgmtBaseObject as ManagementObject into printer
-						select new
-						{
-							printer,
-							devicePort = printer?.GetPropertyValue(PortName)
-						} into d
-						where d.devicePort != null
-						select new
-						{
-							d,
-							portName = d.devicePort.ToString()
-						} into d
-						where !_ignorePorts.Any(x => d.portName.ToLower().Contains(x.ToLower()))
-						select CollectDeviceInfo(d.d.printer))
+						let printer = mgmtBaseObject as ManagementObject
+						let devicePort = printer?.GetPropertyValue(PortName)
+						where devicePort != null
+						let portName = devicePort.ToString()
+						where !_ignorePorts.Any(x => portName.ToLower().Contains(x.ToLower()))
+						select CollectDeviceInfo(printer))
 						.Where(device => device != null);
 
 					foreach (var device in result)
 					{
-						devicecollection.Add(device);
+						devices.Add(device);
 					}
 				}
 			}
@@ -124,7 +116,7 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 				if (Debugger.IsAttached) Debugger.Break();
 			}
 
-			return devicecollection;
+			return devices;
 		}
 
 		/// <summary>
@@ -135,11 +127,11 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 		{
 			var driverName = printer.GetPropertyValue(DriverName);
 			var friendlyName = printer.GetPropertyValue(PrinterName);
-			var portMonitor = printer.GetPropertyValue(PortName);
+			var portName = printer.GetPropertyValue(PortName);
 			var isDefaultPrinter = printer.GetPropertyValue(IsDefaultPrinter);
 			var workOffline = printer.GetPropertyValue(WorkOffline);
 
-			if (driverName == null || portMonitor == null || isDefaultPrinter == null || friendlyName == null)
+			if (driverName == null || portName == null || isDefaultPrinter == null || friendlyName == null)
 			{
 				return null;
 			}
@@ -153,10 +145,10 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 			var foundConnection = false;
 			// Substring match, so the first installed port whose name contains the printer's port
 			// name wins.
-			foreach(var port in InstalledPorts.Where(port => port.pPortName.ToLower().Contains(portMonitor.ToString().ToLower())))
+			foreach(var port in InstalledPorts.Where(port => port.pPortName.ToLower().Contains(portName.ToString().ToLower())))
 			{
 				device.ConnectionType = Convert.ToBoolean(port.fPortType & PortType.NetAttached) ? ConnectionType.Network : ConnectionType.Usb;
-				device.PortMonitor = port.pMonitorName.StartsWith(WsdPort) ? Port.Wsd : Port.Tcpip;
+				device.PortMonitor = port.pMonitorName.StartsWith(WsdMonitorPrefix) ? Port.Wsd : Port.Tcpip;
 				foundConnection = true;
 				break;
 			}
@@ -165,12 +157,12 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 			// prefix; a port not starting with "USB" is then assumed to be network over TCP.
 			if (!foundConnection || device.ConnectionType == ConnectionType.Usb)
 			{
-				device.ConnectionType = (portMonitor.ToString().StartsWith(UsbPrinter)) ? ConnectionType.Usb : ConnectionType.Network;
-				device.PortMonitor = (portMonitor.ToString().StartsWith(UsbPrinter)) ? Port.Usb : Port.Tcpip;
+				device.ConnectionType = (portName.ToString().StartsWith(UsbPortPrefix)) ? ConnectionType.Usb : ConnectionType.Network;
+				device.PortMonitor = (portName.ToString().StartsWith(UsbPortPrefix)) ? Port.Usb : Port.Tcpip;
 			}
 
 			var modelName = GetGenericModelName(driverName.ToString());
-			if(modelName.ToString().Contains("Remote Desktop Easy Print"))
+			if(modelName.Contains("Remote Desktop Easy Print"))
 			{
 				return null;
 			}
@@ -178,8 +170,8 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 			device.ModelName = modelName;
 			device.DefaultPrinter = Convert.ToBoolean(isDefaultPrinter.ToString()) ? Status.True : Status.False;
 			device.Manufacturer = driverName.ToString().StartsWith(JalviRel) ? _manufacturer[0] : _manufacturer[1];
-			var driver = GetPrinterDriverVersion(driverName.ToString());
-			device.DriverVersion = string.IsNullOrEmpty(driver) ? Unknown : driver;
+			var driverVersion = GetPrinterDriverVersion(driverName.ToString());
+			device.DriverVersion = string.IsNullOrEmpty(driverVersion) ? Unknown : driverVersion;
 
 			var deviceOnline = Status.Unknown;
 			var deviceReachable = Status.Unknown;
@@ -207,7 +199,7 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 
 			// Only a parseable GUID is hashed; anything else leaves the biid as "unknown", since
 			// ToBiid would throw.
-			if (uuid != Unknown && System.Guid.TryParse(uuid, out System.Guid _))
+			if (uuid != Unknown && Guid.TryParse(uuid, out _))
 			{
 				biid = PdsmqManaged.Core.Anonymization.Biid.ToBiid(uuid);
 			}
@@ -293,7 +285,7 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 			{
 				foreach (var iniFile in Directory.GetFiles(karnakWatchPath, IniExtension))
 				{
-					uuid = Utils.GetValueFromIniFile(iniFile, DeviceInfo, Guid);
+					uuid = Utils.GetValueFromIniFile(iniFile, DeviceInfo, GuidKey);
 					if (!uuid.Equals(Unknown))
 					{
 						uuid = uuid.ToUpper();
@@ -313,19 +305,19 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 		{
 			int index;
 			var genericModelName = modelName;
-			if (-1 != (index = modelName.IndexOf(" PCL Class", StringComparison.InvariantCulture)))
+			if ((index = modelName.IndexOf(" PCL Class", StringComparison.InvariantCulture)) != -1)
 			{
 				genericModelName = modelName.Substring(0, index);
 			}
-			else if (-1 != (index = modelName.IndexOf(" PS Class", StringComparison.InvariantCulture)))
+			else if ((index = modelName.IndexOf(" PS Class", StringComparison.InvariantCulture)) != -1)
 			{
 				genericModelName = modelName.Substring(0, index);
 			}
-			else if (-1 != (index = modelName.IndexOf(" Class", StringComparison.InvariantCulture)))
+			else if ((index = modelName.IndexOf(" Class", StringComparison.InvariantCulture)) != -1)
 			{
 				genericModelName = modelName.Substring(0, index);
 			}
-			else if (-1 != (index = modelName.IndexOf(" PCL ", StringComparison.InvariantCulture)))
+			else if ((index = modelName.IndexOf(" PCL ", StringComparison.InvariantCulture)) != -1)
 			{
 				genericModelName = modelName.Substring(0, index);
 			}

@@ -103,10 +103,10 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Collection.DeviceMgmt
 							continue;
 						}
 
-						var equals = line.IndexOf('=');
-						if (inSection && equals > 0 && string.Equals(line.Substring(0, equals).Trim(), key, StringComparison.OrdinalIgnoreCase))
+						var separatorIndex = line.IndexOf('=');
+						if (inSection && separatorIndex > 0 && string.Equals(line.Substring(0, separatorIndex).Trim(), key, StringComparison.OrdinalIgnoreCase))
 						{
-							var value = line.Substring(equals + 1).Trim();
+							var value = line.Substring(separatorIndex + 1).Trim();
 							return value.Length == 0 ? Unknown : value;
 						}
 					}
