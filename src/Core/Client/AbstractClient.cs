@@ -383,7 +383,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.Client
                 {
                     var responses = await RestApi.GetProjectsAsync(cancellationToken).ConfigureAwait(false);
 
-                    Log.Debug($"Successfully queried the list of projects:");
+                    Log.Debug("Successfully queried the list of projects:");
                     Log.Debug($"Responses: [Count={responses.Length:#,0}]");
 
                     return responses.Select(response =>
@@ -431,7 +431,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.Client
                         return null;
                     }
 
-                    Log.Debug($"Successfully queried detailed info about a queue:");
+                    Log.Debug("Successfully queried detailed info about a queue:");
                     Log.Debug("{0}", response);
 
                     return new QueueInfo(response.QueueId, response.QueueName, response.ProjectId,
@@ -439,13 +439,13 @@ namespace IXVEVO.PdsmqOldManaged.Core.Client
                 }
                 catch (AccessDeniedException ex)
                 {
-                    Log.Warn($"Failed to query detailed info about a queue:");
+                    Log.Warn("Failed to query detailed info about a queue:");
                     Log.Warn(ex);
                     throw;
                 }
                 catch (ProjectNotFoundException ex)
                 {
-                    Log.Warn($"Failed to query detailed info about a queue:");
+                    Log.Warn("Failed to query detailed info about a queue:");
                     Log.Warn(ex);
                     throw;
                 }
@@ -478,7 +478,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.Client
                 {
                     var responses = await RestApi.GetQueuesAsync(projectId, cancellationToken).ConfigureAwait(false);
 
-                    Log.Debug($"Successfully queried a project's list of queues:");
+                    Log.Debug("Successfully queried a project's list of queues:");
                     Log.Debug($"Responses: [Count={responses.Length:#,0}]");
 
                     return responses

@@ -186,8 +186,7 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Tracking
         {
             using (Log.DebugMethod())
             {
-                var dictionary = @event.ToPdsmqDictionary(subsession);
-                return await PostAsync(dictionary, _eventQueue, userDefined, cancellationToken).ConfigureAwait(false);
+                return await PostAsync(@event.ToPdsmqDictionary(subsession), _eventQueue, userDefined, cancellationToken).ConfigureAwait(false);
             }
         }
 

@@ -27,8 +27,7 @@ namespace IXVEVO.PdsmqManaged.Core.Anonymization
 		/// </summary>
 		public static string ToBiid(string guid)
 		{
-			var parsed = Guid.Parse(guid);
-			return ToBiid(parsed);
+			return ToBiid(Guid.Parse(guid));
 		}
 	}
 }

@@ -31,7 +31,7 @@ namespace IXVEVO.PdsmqManaged.Extra.Eventing.EventingTasks
             Dictionary.Add( @"app_event_print_source", printSource );
             // An undefined PrintType value makes this throw ArgumentOutOfRangeException, so the
             // details object is never built.
-            Dictionary.Add( @"app_event_print_type", PrintTaskDetailsExtensions.ToSchemaString( printType ) );
+            Dictionary.Add( @"app_event_print_type", printType.ToSchemaString() );
             Dictionary.Add( @"app_event_print_pages", numPages.ToString( CultureInfo.InvariantCulture ) );
         }
 

@@ -30,7 +30,7 @@ namespace IXVEVO.PdsmqManaged.Extra.Eventing.EventingTasks
             Dictionary.Add( @"app_event_save_source", saveSource );
             // An undefined SaveType value makes this throw ArgumentOutOfRangeException before the
             // object is used.
-            Dictionary.Add( @"app_event_save_type", SaveTaskDetailsExtensions.ToSchemaString( saveType ) );
+            Dictionary.Add( @"app_event_save_type", saveType.ToSchemaString() );
             Dictionary.Add( @"app_event_save_pages", numPages.ToString( CultureInfo.InvariantCulture ) );
         }
 

@@ -29,10 +29,10 @@ namespace IXVEVO.PdsmqManaged.Extra.Eventing.EventingTasks
         {
             // This schema key has no task prefix, unlike the print and save keys.
             Dictionary.Add( @"schema", SchemaNameAndVersion );
-            Dictionary.Add( @"scan_sendto_shortcut", ScanSendToTaskDetailExtensions.ToSchemaString( shortcut ) );
-            Dictionary.Add( @"scan_sendto_shortcut_variance", ScanSendToTaskDetailExtensions.ToSchemaString( shortcutVariance ) );
-            Dictionary.Add( @"scan_sendto_mimetype", ScanSendToTaskDetailExtensions.ToSchemaString( mimeType ) );
-            Dictionary.Add( @"scan_sendto_destination", ScanSendToTaskDetailExtensions.ToSchemaString( destination ) );
+            Dictionary.Add( @"scan_sendto_shortcut", shortcut.ToSchemaString() );
+            Dictionary.Add( @"scan_sendto_shortcut_variance", shortcutVariance.ToSchemaString() );
+            Dictionary.Add( @"scan_sendto_mimetype", mimeType.ToSchemaString() );
+            Dictionary.Add( @"scan_sendto_destination", destination.ToSchemaString() );
             // The page count uses the invariant culture, so 1200 is written as "1200" regardless
             // of locale.
             Dictionary.Add( @"scan_sendto_pages", pages.ToString( CultureInfo.InvariantCulture ) );
