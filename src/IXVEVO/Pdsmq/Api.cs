@@ -1392,10 +1392,10 @@ namespace IXVEVO.Pdsmq
                         // posted.
                         foreach (var discoveredDevice in discoveredDeviceList)
                         {
-                            var dataObject = discoveredDevice.Properties;
+                            var properties = discoveredDevice.Properties;
                             // A device with an empty property dictionary is skipped with a warning
                             // and does not fail the whole call.
-                            if (dataObject.Count < 1)
+                            if (properties.Count < 1)
                             {
                                 Log.Warn("skipping discovered device with no information (empty dictionary)");
                                 continue;
@@ -1414,7 +1414,7 @@ namespace IXVEVO.Pdsmq
 
                             // "sys_printer_discoverylist" names the record type for each device
                             // posted.
-                            await AutoTracker.Instance.PostDataAsync(dataObject, "sys_printer_discoverylist");
+                            await AutoTracker.Instance.PostDataAsync(properties, "sys_printer_discoverylist");
                         }
                     }
                 }
@@ -1435,10 +1435,10 @@ namespace IXVEVO.Pdsmq
                 using (Log.TraceMethod())
                 {
                     // Each queue is posted as its own record and awaited in order.
-                    IList<IDictionary<string, string>> datas = PcSysPrintQueueInfo.GetPcSysPrintQueueInfo();
-                    foreach (var data in datas)
+                    IList<IDictionary<string, string>> printQueues = PcSysPrintQueueInfo.GetPcSysPrintQueueInfo();
+                    foreach (var printQueue in printQueues)
                     {
-                        await AutoTracker.Instance.PostDataAsync(data, "sys_printer_queueinfo");
+                        await AutoTracker.Instance.PostDataAsync(printQueue, "sys_printer_queueinfo");
                     }
                 }
             }
@@ -1457,10 +1457,7 @@ namespace IXVEVO.Pdsmq
             {
                 using (Log.TraceMethod())
                 {
-                    IDictionary<string, string> data = new Dictionary<string, string>();
-                    // The dictionary created on the line above is replaced right away. Only the
-                    // result of GetPcSysInfo is posted.
-                    data = PcSysInfo.GetPcSysInfo();
+                    IDictionary<string, string> data = PcSysInfo.GetPcSysInfo();
                     await AutoTracker.Instance.PostDataAsync(data, "sys_info_base");
                 }
             }
@@ -2106,9 +2103,9 @@ namespace IXVEVO.Pdsmq
                         // For example, orgName "acme", codeName "app", formName "sign_up" and
                         // version "1.0" give "x-acme_app_form_sign_up/1.0". The org and code names
                         // allow no underscores, which keeps the segments apart.
-                        GenericForm report = new GenericForm(string.Format("x-{0}_{1}_form_{2}/{3}", orgName, codeName, formName, version), details);
+                        GenericForm form = new GenericForm(string.Format("x-{0}_{1}_form_{2}/{3}", orgName, codeName, formName, version), details);
                         EventContext context = CreateContext(localContext, globalContext);
-                        EventingEvent ev = EventingUser.Submitted(report, context);
+                        EventingEvent ev = EventingUser.Submitted(form, context);
                         await AutoTracker.Instance.PostEventAsync(ev);
                     }
                 }

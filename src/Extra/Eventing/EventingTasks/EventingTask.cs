@@ -43,12 +43,12 @@ namespace IXVEVO.PdsmqOldManaged.Extra.Eventing.EventingTasks
 
         public virtual EventingEvent Initiated()
         {
-            var e = new EventingEvent(ActorNameSelf, "initiated", TaskType, TaskLabel, this.EventContext, null);
+            var initiatedEvent = new EventingEvent(ActorNameSelf, "initiated", TaskType, TaskLabel, this.EventContext, null);
             // Kept so the completion event can be built from the start time; while Initiated has
             // not been called this stays 0.
-            _initialTime = e.CreationTime;
+            _initialTime = initiatedEvent.CreationTime;
 
-            return e;
+            return initiatedEvent;
         }
 
         /// <summary>
