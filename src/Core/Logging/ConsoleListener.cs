@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 
-using CDiag = System.Diagnostics;
 using SDiag = System.Diagnostics;
 
 namespace IXVEVO.PdsmqOldManaged.Core.Logging
@@ -97,7 +96,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.Logging
 
             // Output goes through Trace, so it appears only where trace listeners are attached,
             // not on the console directly.
-            CDiag.Trace.WriteLine(
+            SDiag.Trace.WriteLine(
                 string.Format("{0} {1,-8} {2,10} | {3}", logMsgDate, severity.ToString().ToUpperInvariant(), threadId, text));
             #endregion
         }

@@ -3,7 +3,6 @@ using System.Linq;
 using System.IO;
 using System.Threading;
 
-using CDiag = System.Diagnostics;
 using SDiag = System.Diagnostics;
 
 namespace IXVEVO.PdsmqOldManaged.Core.Logging
@@ -281,7 +280,7 @@ namespace IXVEVO.PdsmqOldManaged.Core.Logging
             {
                 // This message is reached when no log file path could be resolved, not when the
                 // mutex wait times out.
-                CDiag.Trace.WriteLine("ERROR: Log Mutex Timeout!");
+                SDiag.Trace.WriteLine("ERROR: Log Mutex Timeout!");
             }
         }
     }

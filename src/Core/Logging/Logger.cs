@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 
-using CDiag = System.Diagnostics;
 using SDiag = System.Diagnostics;
 using IXVEVO.PdsmqOldManaged.Core.Utils; //(Settings namespace)
 
